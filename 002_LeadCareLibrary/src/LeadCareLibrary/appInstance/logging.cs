@@ -18,7 +18,7 @@ namespace DorveDor
             bool result = false;
 
             // Set the path to the log data directory
-            string logDirectory = Environment.CurrentDirectory + "\\logfiles";
+            string logDirectory = Path.Combine(Environment.CurrentDirectory, "logfiles");
 
             // Should we create the directory?
             if (!Directory.Exists(logDirectory))
@@ -32,7 +32,7 @@ namespace DorveDor
 
             // One logfile per year/month
             string currLogFileName = now.ToString("yyyy_MM") + "_logfile.txt";
-            string currLogFileFullName = logDirectory + "\\" + currLogFileName;
+            string currLogFileFullName = Path.Combine(logDirectory, currLogFileName);
 
             List<string> contentToPrepend = new List<string>();
 

@@ -60,7 +60,7 @@ namespace DorveDor
                 if (this._countries == null ||
                     this._countries.countries.Count == 0)
                 {
-                    this._countries = new models.geoCountries(loadRegions: true);
+                    this._countries = new models.geoCountries(loadFromFile: true);
                 }
                 return this._countries;
             }
@@ -338,7 +338,7 @@ namespace DorveDor
             if (this._countries == null ||
                 this._countries.countries.Count == 0)
             {
-                this._countries = new models.geoCountries(loadRegions: true);
+                this._countries = new models.geoCountries(loadFromFile: true);
             }
 
             if (this._countries.countries.Count > 0)

@@ -1,5 +1,5 @@
-using DorveDor.models;
-using DorveDor.models.flatFileRecordData;
+using models;
+using static models.flatFileRecordData;
 using System;
 using System.Collections.Generic;
 using NPOI;
@@ -60,7 +60,7 @@ namespace DorveDor {
 							string identifierPrefix = identifierParts[0] + "_" + identifierParts[1] + "_";
 							string realIdentifier = identifier.Replace(identifierPrefix, "");
 
-							string json = nullableDateTimeValue.ToJSONString<DateTime?>();
+							string json = nullableDateTimeValue.ToJSONString();
 							switch (identifierPrefix)
 							{
 								case "patient_heritagedata_":

@@ -144,10 +144,10 @@ namespace DorveDor
         private void getPathData_fromEnvironment()
         {
             //decide where to put the userData folder
-            dataRootPath = Environment.CurrentDirectory + @"\dataFiles";
+            dataRootPath = Path.Combine(Environment.CurrentDirectory, "dataFiles");
 
             var p = Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments);
-            allUsersDataPath = p + @"\LeadCare Reports\All Users";
+            allUsersDataPath = Path.Combine(p, "LeadCare Reports", "All Users");
         }
 
 
@@ -172,7 +172,7 @@ namespace DorveDor
                     logging.log_exception(logMsg + s, null);
                 }
 
-                p = allUsersDataPath + @"\AppData";
+                p = Path.Combine(allUsersDataPath, "AppData");
                 if (!Directory.Exists(p))
                 {
                     if (Directory.CreateDirectory(p).Exists)
@@ -183,7 +183,7 @@ namespace DorveDor
                     logging.log_exception(logMsg + s, null);
                 }
 
-                p = allUsersDataPath + @"\AppData\backup";
+                p = Path.Combine(allUsersDataPath, "AppData", "backup");
                 if (!Directory.Exists(p))
                 {
                     if (Directory.CreateDirectory(p).Exists)
@@ -195,7 +195,7 @@ namespace DorveDor
                 }
 
 
-                p = allUsersDataPath + @"\Records";
+                p = Path.Combine(allUsersDataPath, "Records");
                 if (!Directory.Exists(p))
                 {
                     if (Directory.CreateDirectory(p).Exists)
@@ -206,7 +206,7 @@ namespace DorveDor
                     logging.log_exception(logMsg + s, null);
                 }
 
-                p = allUsersDataPath + @"\Records\backup";
+                p = Path.Combine(allUsersDataPath, "Records", "backup");
                 if (!Directory.Exists(p))
                 {
                     if (Directory.CreateDirectory(p).Exists)
@@ -358,7 +358,7 @@ namespace DorveDor
             {
                 if (string.IsNullOrWhiteSpace(allUsersExportPath) || !Directory.Exists(allUsersExportPath)) //validate the folder
                 {
-                    allUsersExportPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments) + @"\LeadCare Reports\Exports";
+                    allUsersExportPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments), "LeadCare Reports", "Exports");
 
                     if (!Directory.Exists(allUsersExportPath))
                     {

@@ -1,0 +1,194 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using DorveDor;
+using models;
+using Xunit;
+
+namespace LeadCareLibrary.Tests
+{
+    [Collection("session")]
+    public class persistenceTests
+    {
+        private readonly sessionFixture fixture;
+        private sessionInstance session => sessionInstance.sessionData;
+
+        public persistenceTests(sessionFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        #region jobs
+
+        [Fact]
+        public void firstStart_writesInstallationAndDefaultUser_andLoadsTheRegionData()
+        {
+            Assert.True(File.Exists(fixture.appDataFile("installationData.json")));
+            Assert.True(File.Exists(fixture.appDataFile("installationData.json", backup: true)));
+            Assert.False(string.IsNullOrWhiteSpace(appInstance.appData.labId));
+
+            appUserList users = fileIO.readApplicationUsers_fromFile(false);
+            Assert.Contains(users.appUsers, x => x.id == "system" && x.person.name.fullName == "LeadCare User");
+
+            fixture.useRegion("");
+            Assert.Equal("3.3", session.settingsData.getSetting("BelowDetectionValue"));
+            Assert.Contains(session.listData.lists, x => x.listName == "gender");
+            Assert.Equal("PAT_LAST", session.recordSchema.fields[0].outputName);
+            Assert.Contains("patient_lastname", session.recordSchema.fieldIdentifiers.schema_fieldIDs);
+            Assert.True(session.recordSchema.fieldIdentifiers.has_carePhysician_fieldIDs);
+        }
+
+        [Fact]
+        public void usersAndPhysiciansFacilities_areSavedAndReadBack_fromTheBackupWhenTheFileIsGone()
+        {
+            appUser user = new appUser("system", new personName { first = "Ada", last = "Byron", fullName = "Ada Byron" });
+            session.usersData.appUsers.Add(user);
+            Assert.True(session.usersData.save("system"));
+
+            physicianFacility physician = new physicianFacility(new List<physicianFacilityType> { physicianFacilityType.CarePhysician });
+            physician.setValue_byIdentifier("carePhysician_fullName", "Dr. Grace Hopper");
+            session.facilityData.physiciansFacilities.Add(physician);
+            Assert.True(session.facilityData.save());
+
+            File.Delete(fixture.appDataFile("appUsers.json"));
+            File.Delete(fixture.appDataFile("physiciansFacilities.json"));
+
+            appUserList users = new appUserList();
+            Assert.False(users.load(false));
+            Assert.True(users.load(true));
+            Assert.Equal("Ada Byron", users.appUsers.Single(x => x.id == user.id).person.name.fullName);
+            Assert.Equal("system", users.writtenBy);
+
+            physicianFacilityList facilities = new physicianFacilityList();
+            Assert.True(facilities.load(true));
+            physicianFacility read = facilities.physiciansFacilities.Single(x => x.id == physician.id);
+            Assert.Equal("Dr. Grace Hopper", read.person.name.fullName);
+            Assert.True(read.isCarePhysician);
+
+            Assert.True(session.usersData.save("system"));
+            Assert.True(session.facilityData.save());
+        }
+
+        [Fact]
+        public void recordSet_isSavedListedAndReadBack()
+        {
+            recordSet set = new recordSet(session.userId);
+            set.friendlyName = "Spring clinic";
+            for (int i = 0; i < 2; i++)
+            {
+                labRecord record = new labRecord("system");
+                record.setValue_byIdentifier("patient_lastName", "Patient" + i);
+                record.setValue_byIdentifier("patient_dateOfBirth", new DateTime(2020, 3, 4 + i));
+                record.setValue_byIdentifier("testResult_resultValue", "4." + i);
+                set.records.Add(record);
+            }
+            Assert.True(set.save());
+
+            Assert.Equal(set.fileName, session.getAvailableRecordSetFiles().First());
+
+            recordSet header = fileIO.readRecordSetHeader_fromFile(set.fileName, false);
+            Assert.Equal(set.id, header.id);
+            Assert.Equal("Spring clinic", header.friendlyName);
+            Assert.Empty(header.records);
+            Assert.Contains(session.getAvailableRecordSetHeaders(10), x => x.id == set.id);
+
+            session.setSessionRecordSetData(set.fileName);
+            recordSet read = session.activeRecordSet;
+            Assert.Equal(set.id, read.id);
+            Assert.Equal(set.records.Select(x => x.id), read.records.Select(x => x.id));
+            Assert.Equal("Patient1", read.records[1].patient.name.last);
+            Assert.Equal(new DateTime(2020, 3, 5), read.records[1].patient.dateOfBirth);
+            Assert.Equal("4.1", read.records[1].testResult.resultValue);
+        }
+
+        [Fact]
+        public void regionValuesWinOverCountryValues_andTheCountrySchemaServesAStateWithoutItsOwn()
+        {
+            fixture.useRegion("DE");
+            Assert.Equal("DE", session.regionAbbrev);
+            Assert.Equal("3.5", session.settingsData.getSetting("BelowDetectionValue"));
+            Assert.Equal("65", session.settingsData.getSetting("AboveDetectionValue"));
+            Assert.Single(session.listData.lists, x => x.listName == "gender");
+            Assert.Contains(session.listData.lists.Single(x => x.listName == "gender").items, x => x.value == "X");
+            Assert.Equal("LNAME", session.recordSchema.fields[0].outputName);
+            Assert.Equal(outputFormat.Delimited, session.recordSchema.outputFormat);
+            Assert.Equal(fieldDelimiter.pipe, session.recordSchema.outputTextSettings.fieldDelimiter);
+
+            fixture.useRegion("IL");
+            Assert.Equal("IL", session.regionAbbrev);
+            Assert.Equal("3.3", session.settingsData.getSetting("BelowDetectionValue"));
+            Assert.Equal("PAT_LAST", session.recordSchema.fields[0].outputName);
+            Assert.Equal(outputFormat.Excel, session.recordSchema.outputFormat);
+        }
+
+        [Fact]
+        public void geoData_givesRegionsCountiesAndCities_forTheStateWithData_andNoneForAStateWithout()
+        {
+            geoCountry us = session.allCountries.getCountry("US");
+            us.loadRegions(true, false);
+            Assert.Equal(56, us.regions.Count);
+            Assert.Equal("10", us.regions.Single(x => x.abbrev == "DE").regionCode);
+
+            geoRegion de = us.loadRegion("DE", true, true);
+            Assert.Equal(new[] { "Kent", "New Castle", "Sussex" }, de.subregions.Select(x => x.name));
+            Assert.Equal("10", de.subregions[0].regionCode);
+            Assert.Equal(new[] { "Dover", "Smyrna" }, de.subregions[0].cities.Select(x => x.name));
+            Assert.Contains("19801", de.postcodes);
+
+            geoCityScope scope = geoCityScope.NoCities;
+            fileIO.readCitiesPostCodes_fromFile("US", "USA", "DE", ref scope);
+            Assert.Equal(geoCityScope.CitiesBySubRegion, scope);
+
+            geoRegion il = us.loadRegion("IL", true, true);
+            Assert.Equal("Illinois", il.name);
+            Assert.Empty(il.subregions);
+            Assert.Empty(il.cities);
+            fileIO.readCitiesPostCodes_fromFile("US", "USA", "IL", ref scope);
+            Assert.Equal(geoCityScope.NoCities, scope);
+        }
+
+        #endregion jobs
+
+        #region rules
+
+        [Fact]
+        public void missingOrUnreadableFiles_giveEmptyObjects()
+        {
+            File.WriteAllText(fixture.recordsFile("broken.dat"), "{ not json");
+            recordSet broken = fileIO.readRecordSet_fromFile("broken.dat", false);
+            Assert.Equal(string.Empty, broken.id);
+            Assert.Equal(string.Empty, broken.fileName);
+            Assert.Empty(broken.records);
+            File.Delete(fixture.recordsFile("broken.dat"));
+
+            Assert.Equal(string.Empty, fileIO.readRecordSet_fromFile("missing.dat", true).id);
+            Assert.Empty(fileIO.readLabRecordSchema_fromFile("CA", "CAN", null).fields);
+            Assert.Empty(fileIO.readSettingsData_fromFile("CA", "CAN", "ON"));
+        }
+
+        [Fact]
+        public void sessionStorage_keepsTheActiveRecordSetAndSettings_forTheNextStart()
+        {
+            session.sessionStorageData.addOrUpdateSetting("BelowDetectionValue", "2.5");
+            session.recordSetFileName = "next.dat";
+            session.updateSessionStorageObject();
+
+            sessionStorage stored = new sessionStorage();
+            Assert.True(stored.load(false));
+            Assert.Equal("next.dat", stored.recordSetFileName);
+            Assert.Equal("2.5", stored.getSetting("BelowDetectionValue"));
+
+            session.loadRegionalData();
+            Assert.Equal("2.5", session.settingsData.getSetting("BelowDetectionValue"));
+
+            session.sessionStorageData.sessionSettings.Clear();
+            session.recordSetFileName = string.Empty;
+            session.updateSessionStorageObject();
+            session.sessionStorageData.save();
+            session.loadRegionalData();
+        }
+
+        #endregion rules
+    }
+}

@@ -50,7 +50,7 @@ namespace models
 
             // tracking
             this.modified = _recordSet.modified;
-            this.modifiedBy = DorveDor.sessionInstance.sessionData.usersData.appUsers.Find(x => x.id == _recordSet.modifiedBy);
+            this.modifiedBy = labRecord_JSONComplete.exportCopy(DorveDor.sessionInstance.sessionData.usersData.appUsers.Find(x => x.id == _recordSet.modifiedBy));
             if (this.modifiedBy != null)
             {
                 this.modifiedBy.createdBy = null;
@@ -116,7 +116,7 @@ namespace models
             this.id = _labRecord.id;
 
             this.modified = _labRecord.modified;
-            this.modifiedBy = DorveDor.sessionInstance.sessionData.usersData.appUsers.Find(x => x.id == _labRecord.modifiedBy);
+            this.modifiedBy = exportCopy(DorveDor.sessionInstance.sessionData.usersData.appUsers.Find(x => x.id == _labRecord.modifiedBy));
             if (this.modifiedBy != null)
             {
                 this.modifiedBy.createdBy = null;
@@ -126,15 +126,27 @@ namespace models
             this.patient = _labRecord.patient;
             this.testResult = _labRecord.testResult;
 
-            this.carePhysician = DorveDor.sessionInstance.sessionData.facilityData.physiciansFacilities.Find(x => x.id == _labRecord.carePhysicianId);
-            this.otherPhysician = DorveDor.sessionInstance.sessionData.facilityData.physiciansFacilities.Find(x => x.id == _labRecord.otherPhysicianId);
-            this.collectionFacility = DorveDor.sessionInstance.sessionData.facilityData.physiciansFacilities.Find(x => x.id == _labRecord.collectionFacilityId);
-            this.analysisFacility = DorveDor.sessionInstance.sessionData.facilityData.physiciansFacilities.Find(x => x.id == _labRecord.analysisFacilityId);
-            this.reportingFacility = DorveDor.sessionInstance.sessionData.facilityData.physiciansFacilities.Find(x => x.id == _labRecord.reportingFacilityId);
-            this.otherFacility = DorveDor.sessionInstance.sessionData.facilityData.physiciansFacilities.Find(x => x.id == _labRecord.otherFacilityId);
+            this.carePhysician = exportCopy(DorveDor.sessionInstance.sessionData.facilityData.physiciansFacilities.Find(x => x.id == _labRecord.carePhysicianId));
+            this.otherPhysician = exportCopy(DorveDor.sessionInstance.sessionData.facilityData.physiciansFacilities.Find(x => x.id == _labRecord.otherPhysicianId));
+            this.collectionFacility = exportCopy(DorveDor.sessionInstance.sessionData.facilityData.physiciansFacilities.Find(x => x.id == _labRecord.collectionFacilityId));
+            this.analysisFacility = exportCopy(DorveDor.sessionInstance.sessionData.facilityData.physiciansFacilities.Find(x => x.id == _labRecord.analysisFacilityId));
+            this.reportingFacility = exportCopy(DorveDor.sessionInstance.sessionData.facilityData.physiciansFacilities.Find(x => x.id == _labRecord.reportingFacilityId));
+            this.otherFacility = exportCopy(DorveDor.sessionInstance.sessionData.facilityData.physiciansFacilities.Find(x => x.id == _labRecord.otherFacilityId));
 
             purgeExtraneousPhysicianFacilityData();
             return;
+        }
+
+        /// <summary>
+        /// A copy of a session user or physician/facility, so that purging its export fields leaves the session's own object as it was.
+        /// </summary>
+        internal static T exportCopy<T>(T source) where T : class
+        {
+            if (source == null)
+                return null;
+            T copy = (T)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(T));
+            Newtonsoft.Json.JsonConvert.PopulateObject(Newtonsoft.Json.JsonConvert.SerializeObject(source), copy);
+            return copy;
         }
 
         private void purgeExtraneousPhysicianFacilityData()

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using DorveDor.LeadCareData;
 using System.Xml.Schema;
 
 namespace DorveDor

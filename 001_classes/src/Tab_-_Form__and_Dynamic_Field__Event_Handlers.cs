@@ -1,12 +1,10 @@
-using Valnotix.controls;
 using models;
-using modelBinding;
+using static DorveDor.modelBinding;
 using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Utilities;
 
 namespace DorveDor
 {
@@ -15,15 +13,6 @@ namespace DorveDor
     /// </summary>
     public partial class MainWindow : System.Windows.Window
     {
-        internal static labRecord_boundForm labRecordForm;
-        internal static physicianFacility_boundForm carePhysForm;
-        internal static physicianFacility_boundForm otherPhysForm;
-        internal static physicianFacility_boundForm collectionFacForm;
-        internal static physicianFacility_boundForm analysisFacForm;
-        internal static physicianFacility_boundForm reportingFacForm;
-        internal static physicianFacility_boundForm otherFacForm;
-        internal static appUser_boundForm appUserForm;
-        private static sessionInstance session = null;
 
         #region Datagrid Column Dynamic Field Generation
 
@@ -58,13 +47,13 @@ namespace DorveDor
                 if (!String.IsNullOrWhiteSpace(fieldSchema.displayName)) { defaultDisplayName = fieldSchema.displayName; }
                 if (!String.IsNullOrWhiteSpace(fieldSchema.displayHint)) { displayHint = fieldSchema.displayHint; }
 
-                if (fieldSchema.fieldType == fieldDataType.LIST)
+                if (fieldSchema.fieldType == fieldDataType.list)
                 {
                     isComboBox = true;
                     listName = fieldSchema.listName;
                     allowValuesNotInList = fieldSchema.allowValuesNotInList;
                 }
-                else if (fieldSchema.fieldType == fieldDataType.DATE)
+                else if (fieldSchema.fieldType == fieldDataType.datetime)
                 {
                     isDateBox = true;
                 }

@@ -11,24 +11,6 @@ namespace DorveDor
 {
   public partial class MainWindow : Window
   {
-    internal static modelBinding.labRecord_boundForm labRecordForm;
-
-    internal static modelBinding.physicianFacility_boundForm carePhysForm;
-    internal static modelBinding.physicianFacility_boundForm otherPhysForm;
-    internal static modelBinding.physicianFacility_boundForm collectionFacForm;
-    internal static modelBinding.physicianFacility_boundForm analysisFacForm;
-    internal static modelBinding.physicianFacility_boundForm reportingFacForm;
-    internal static modelBinding.physicianFacility_boundForm otherFacForm;
-
-    internal static modelBinding.appUser_boundForm appUserForm; 
-
-    internal static physicianFacilitySelector_viewModel carePhysList; 
-    internal static physicianFacilitySelector_viewModel otherPhysList;
-    internal static physicianFacilitySelector_viewModel collectionFacList;
-    internal static physicianFacilitySelector_viewModel analysisFacList; 
-    internal static physicianFacilitySelector_viewModel otherFacList; 
-    static sessionInstance session;
-
     private void dg_appUsers_OnAutoGeneratingColumn(object sender, DataGridAutoGeneratingColumnEventArgs e)
     {
       var columnName = string.Empty;
@@ -187,7 +169,7 @@ namespace DorveDor
           hStyle.Setters.Add(new Setter(Control.FontWeightProperty, FontWeights.DemiBold));
           (e.Column as DataGridTextColumn).HeaderStyle = hStyle;
         }
-        if (field.fieldType == models.fieldDataType.int32 || field.fieldType == models.fieldDataType.@decimal) {
+        if (field.fieldType == models.fieldDataType.numeric) {
           e.Column.CellStyle = FindResource("rightAlignCell") as System.Windows.Style;
         }
       }

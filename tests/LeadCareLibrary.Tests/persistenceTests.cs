@@ -48,6 +48,7 @@ namespace LeadCareLibrary.Tests
 
             physicianFacility physician = new physicianFacility(new List<physicianFacilityType> { physicianFacilityType.CarePhysician });
             physician.setValue_byIdentifier("carePhysician_fullName", "Dr. Grace Hopper");
+            physician.setValue_byIdentifier("carePhysician_title", "MD");
             session.facilityData.physiciansFacilities.Add(physician);
             Assert.True(session.facilityData.save());
 
@@ -64,6 +65,7 @@ namespace LeadCareLibrary.Tests
             Assert.True(facilities.load(true));
             physicianFacility read = facilities.physiciansFacilities.Single(x => x.id == physician.id);
             Assert.Equal("Dr. Grace Hopper", read.person.name.fullName);
+            Assert.Equal("MD", read.person.title);
             Assert.True(read.isCarePhysician);
 
             Assert.True(session.usersData.save("system"));

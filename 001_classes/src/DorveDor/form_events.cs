@@ -2,8 +2,8 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 
-using DorveDor.modelBinding;
-using DorveDor.models;
+using static DorveDor.modelBinding;
+using models;
 using System.Text.RegularExpressions;
 
 namespace DorveDor

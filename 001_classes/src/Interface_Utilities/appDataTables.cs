@@ -168,11 +168,11 @@ namespace DorveDor
                                     dataColumn.Caption = dataColumn.ColumnName;
                                     switch (datatype)
                                     {
-                                        case models.fieldDataType.Decimal:
+                                        case models.fieldDataType.numeric:
                                             dataColumn.DataType = doubleType;
                                             dataColumn.AllowDBNull = true;
                                             break;
-                                        case models.fieldDataType.Date:
+                                        case models.fieldDataType.datetime:
                                             dataColumn.DataType = dateType;
                                             dataColumn.AllowDBNull = true;
                                             break;
@@ -398,15 +398,12 @@ namespace DorveDor
                             dataColumn.AllowDBNull = false;
                             switch (fieldDef.fieldType)
                             {
-                                case models.fieldDataType.Decimal:
+                                case models.fieldDataType.text:
+                                case models.fieldDataType.numeric:
+                                case models.fieldDataType.list:
                                     dataColumn.DataType = stringType;
                                     break;
-                                case models.fieldDataType.Character:
-                                case models.fieldDataType.Integer:
-                                case models.fieldDataType.CharacterSetSelection:
-                                    dataColumn.DataType = stringType;
-                                    break;
-                                case models.fieldDataType.Date:
+                                case models.fieldDataType.datetime:
                                     dataColumn.DataType = dateType;
                                     dataColumn.AllowDBNull = true;
                                     break;

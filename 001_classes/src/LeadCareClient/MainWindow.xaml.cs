@@ -1,6 +1,5 @@
-using DorveDor.modelBinding;
-using DorveDor.models;
-using Ookii.Dialogs.Wpf;
+using static DorveDor.modelBinding;
+using models;
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -8,13 +7,11 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Linq;
 using System.Windows.Documents;
-using sessionConfigs = DorveDor.sessionInstance.sessionConfigs;
 
 namespace DorveDor
 {
     public partial class MainWindow : Window
     {
-        private static sessionInstance session;
         public void add_namePartFields_toGridColumn(List<labRecordField> schemaFields, modelBoundForm boundForm, List<string> _fieldIds, List<string> _required_fieldIds, Grid gridColumn, string fieldsPrefix, string defaultUserNameLabel, ref bool focusFieldLocated, ref int fieldsAddedCount)
         {
             fieldsAddedCount = 0;

@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
-using modelBinding;
+using static DorveDor.modelBinding;
 using models;
 
 namespace DorveDor {
@@ -44,11 +44,6 @@ namespace DorveDor {
         internal static physicianFacilitySelector_viewModel collectionFacList;
         internal static physicianFacilitySelector_viewModel analysisFacList;
         internal static physicianFacilitySelector_viewModel otherFacList;
-        #endregion
-
-        #region reference properties
-        private static appInstance app;  //currently loaded app and configuration instance
-        private static sessionInstance session; //current record formsheet
         #endregion
 
         #region window event handlers - user interface
@@ -532,10 +527,10 @@ namespace DorveDor {
                 if (session.recordSchema.physicianFacilitySettings.carePhysician_data) {
                     tabItm_carePhys.Visibility = Visibility.Visible;
                     carePhysForm = new physicianFacility_boundForm(ModelType.carePhysician);
-                    carePhysList = new physicianFacilitySelector_viewModel(physicianFacilityType.carePhysician);
+                    carePhysList = new physicianFacilitySelector_viewModel(physicianFacilityType.CarePhysician);
                     tabItm_carePhys.Header = session.recordSchema.physicianFacilitySettings.carePhysician_pluralName;
 
-                    renderPhysFacForm(physicianFacilityType.carePhysician);
+                    renderPhysFacForm(physicianFacilityType.CarePhysician);
 
                     carePhysForm.populateAsNew();
                 }
@@ -547,10 +542,10 @@ namespace DorveDor {
                 if (session.recordSchema.physicianFacilitySettings.otherPhysician_data) {
                     tabItm_otherPhys.Visibility = Visibility.Visible;
                     otherPhysForm = new physicianFacility_boundForm(ModelType.otherPhysician);
-                    otherPhysList = new physicianFacilitySelector_viewModel(physicianFacilityType.otherPhysician);
+                    otherPhysList = new physicianFacilitySelector_viewModel(physicianFacilityType.OtherPhysician);
                     tabItm_otherPhys.Header = session.recordSchema.physicianFacilitySettings.otherPhysician_pluralName;
 
-                    renderPhysFacForm(physicianFacilityType.otherPhysician);
+                    renderPhysFacForm(physicianFacilityType.OtherPhysician);
 
                     otherPhysForm.populateAsNew();
                 }
@@ -562,10 +557,10 @@ namespace DorveDor {
                 if (session.recordSchema.physicianFacilitySettings.collectionFacility_data) {
                     tabItm_collectionFac.Visibility = Visibility.Visible;
                     collectionFacForm = new physicianFacility_boundForm(ModelType.collectionFacility);
-                    collectionFacList = new physicianFacilitySelector_viewModel(physicianFacilityType.collectionFacility);
+                    collectionFacList = new physicianFacilitySelector_viewModel(physicianFacilityType.CollectionFacility);
                     tabItm_collectionFac.Header = session.recordSchema.physicianFacilitySettings.collectionFacility_pluralName;
 
-                    renderPhysFacForm(physicianFacilityType.collectionFacility);
+                    renderPhysFacForm(physicianFacilityType.CollectionFacility);
 
                     collectionFacForm.populateAsNew();
                 }
@@ -577,10 +572,10 @@ namespace DorveDor {
                 if (session.recordSchema.physicianFacilitySettings.analysisFacility_data) {
                     tabItm_analysisFac.Visibility = Visibility.Visible;
                     analysisFacForm = new physicianFacility_boundForm(ModelType.analysisFacility);
-                    analysisFacList = new physicianFacilitySelector_viewModel(physicianFacilityType.analysisFacility);
+                    analysisFacList = new physicianFacilitySelector_viewModel(physicianFacilityType.AnalysisFacility);
                     tabItm_analysisFac.Header = session.recordSchema.physicianFacilitySettings.analysisFacility_pluralName;
 
-                    renderPhysFacForm(physicianFacilityType.analysisFacility);
+                    renderPhysFacForm(physicianFacilityType.AnalysisFacility);
 
                     analysisFacForm.populateAsNew();
                 }
@@ -592,10 +587,10 @@ namespace DorveDor {
                 if (session.recordSchema.physicianFacilitySettings.otherFacility_data) {
                     tabItm_otherFac.Visibility = Visibility.Visible;
                     otherFacForm = new physicianFacility_boundForm(ModelType.otherFacility);
-                    otherFacList = new physicianFacilitySelector_viewModel(physicianFacilityType.otherFacility);
+                    otherFacList = new physicianFacilitySelector_viewModel(physicianFacilityType.OtherFacility);
                     tabItm_otherFac.Header = session.recordSchema.physicianFacilitySettings.otherFacility_pluralName;
 
-                    renderPhysFacForm(physicianFacilityType.otherFacility);
+                    renderPhysFacForm(physicianFacilityType.OtherFacility);
 
                     otherFacForm.populateAsNew();
                 }
@@ -607,7 +602,7 @@ namespace DorveDor {
                 reportingFacForm = new physicianFacility_boundForm(ModelType.reportingFacility);
                 tabItm_reportingFac.Header = session.recordSchema.physicianFacilitySettings.reportingFacility_singularName;
 
-                renderPhysFacForm(physicianFacilityType.reportingFacility);
+                renderPhysFacForm(physicianFacilityType.ReportingFacility);
 
                 //populate from session data - if available
                 if (!string.IsNullOrEmpty(session.facilityId) && !string.IsNullOrEmpty(session.facilityDisplayName)) {
@@ -623,19 +618,19 @@ namespace DorveDor {
         public void refreshPhysicianFacilityList(ModelType physFacType) {
             switch (physFacType) {
                 case ModelType.carePhysician:
-                    carePhysList.populate_viewModel(physicianFacilityType.carePhysician);
+                    carePhysList.populate_viewModel(physicianFacilityType.CarePhysician);
                     break;
                 case ModelType.otherPhysician:
-                    otherPhysList.populate_viewModel(physicianFacilityType.otherPhysician);
+                    otherPhysList.populate_viewModel(physicianFacilityType.OtherPhysician);
                     break;
                 case ModelType.collectionFacility:
-                    collectionFacList.populate_viewModel(physicianFacilityType.collectionFacility);
+                    collectionFacList.populate_viewModel(physicianFacilityType.CollectionFacility);
                     break;
                 case ModelType.analysisFacility:
-                    analysisFacList.populate_viewModel(physicianFacilityType.analysisFacility);
+                    analysisFacList.populate_viewModel(physicianFacilityType.AnalysisFacility);
                     break;
                 case ModelType.otherFacility:
-                    otherFacList.populate_viewModel(physicianFacilityType.otherFacility);
+                    otherFacList.populate_viewModel(physicianFacilityType.OtherFacility);
                     break;
                 case ModelType.reportingFacility:
                     //no list for reportingFacility - restricted to single facility

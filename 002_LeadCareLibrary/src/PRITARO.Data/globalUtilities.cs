@@ -257,7 +257,7 @@ namespace DorveDor
 
         if (nameFound == false)
         {
-          if (objectColumn == "email") { if (_physFac.person == null) { _physFac.person = new contact(); } }
+          if (objectColumn == "email" || objectColumn == "title") { if (_physFac.person == null) { _physFac.person = new contact(); } }
           else { if (_physFac.facility == null) { _physFac.facility = new location(); } }
         }
 
@@ -287,6 +287,7 @@ namespace DorveDor
           case "personfaxnotes": _physFac.person.fax.notes = stringValue; break;
 
           case "email": _physFac.person.email = stringValue; break;
+          case "title": _physFac.person.title = stringValue; break;
 
           case "facilityname": _physFac.facility.locationName = stringValue; break;
 

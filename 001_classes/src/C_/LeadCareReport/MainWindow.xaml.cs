@@ -5,8 +5,7 @@ using System.Data;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using DorveDor.LeadCareData;
-using modelBinding;
+using static DorveDor.modelBinding;
 
 namespace DorveDor
 {
@@ -494,7 +493,7 @@ namespace DorveDor
             {
                 try
                 {
-                    System.Diagnostics.Process.Start(folderPath);
+                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(folderPath) { UseShellExecute = true });
                 }
                 catch (Exception ex)
                 {

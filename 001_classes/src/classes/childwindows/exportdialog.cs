@@ -34,13 +34,13 @@ namespace DorveDor
                 case outputFormat.XML:
                     suggestedFileName = session.activeRecordSet.generateExportFileName("xml");
                     break;
-                case outputFormat.XLS:
+                case outputFormat.OldExcel:
                     suggestedFileName = session.activeRecordSet.generateExportFileName("xls");
                     break;
-                case outputFormat.XLSX:
+                case outputFormat.Excel:
                     suggestedFileName = session.activeRecordSet.generateExportFileName("xlsx");
                     break;
-                case outputFormat.text:
+                case outputFormat.Delimited:
                     {
                         switch (session.recordSchema.outputTextSettings.fieldDelimiter)
                         {
@@ -56,7 +56,7 @@ namespace DorveDor
                         }
                     }
                     break;
-                case outputFormat.MISTIE3:
+                case outputFormat.FixedWidth:
                     {
                         suggestedFileName = session.activeRecordSet.generateExportFileName("txt");
                     }
@@ -137,20 +137,20 @@ namespace DorveDor
                 case outputFormat.XML:
                     onExportRecordSet_resultedInSuccess = exporters.export_toXML(this._exportRecordSet, exportFileName, true);
                     break;
-                case outputFormat.XLS:
+                case outputFormat.OldExcel:
                     onExportRecordSet_resultedInSuccess = exporters.export_toExcel_xls(this._exportRecordSet, exportFileName);
                     break;
-                case outputFormat.XLSX:
+                case outputFormat.Excel:
                     onExportRecordSet_resultedInSuccess = exporters.export_toExcel_xlsx(this._exportRecordSet, exportFileName);
                     break;
-                case outputFormat.text:
+                case outputFormat.Delimited:
                     onExportRecordSet_resultedInSuccess = exporters.export_toDelimited(
                         exportRecordSet: this._exportRecordSet, 
                         exportFieldsSettings: session.recordSchema.outputTextSettings, 
                         tryFileName: exportFileName, 
                         useReturnCount: 50);
                     break;
-                case outputFormat.MISTIE3:
+                case outputFormat.FixedWidth:
                     onExportRecordSet_resultedInSuccess = exporters.export_toFixedWidth(this._exportRecordSet, session.recordSchema.outputTextSettings, exportFileName, 50);
                     break;
             }

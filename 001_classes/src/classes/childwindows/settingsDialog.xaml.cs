@@ -1,5 +1,5 @@
 using Microsoft.Win32;
-using DorveDor.models;
+using models;
 using System;
 using System.Collections.Generic;
 using System.IO;

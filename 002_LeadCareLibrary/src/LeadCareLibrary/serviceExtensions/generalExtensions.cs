@@ -22,7 +22,7 @@ namespace DorveDor
         /// <param name="parseObj"></param>
         /// <param name="returnValueIfFailorNull"></param>
         /// <returns></returns>
-        public static T Parse<T>(this IConvertible parseObj, T returnValueIfFailorNull)
+        public static T Parse<T>(this IConvertible parseObj, T returnValueIfFailorNull = default(T))
         {
             T returnValue = returnValueIfFailorNull;
             try

@@ -2853,7 +2853,7 @@ namespace DorveDor
                 this.border_Controls = new List<Border>();
 
                 _initialized_model = new appUser(sessionInstance.sessionData.userId);
-                _initialized_formStorageList = _initialized_model.getFlatFileFormFields("appUser");
+                _initialized_formStorageList = _initialized_model.getFlatFileFormFields("appUser_");
                 _flatFile_formStorageList = new List<formField>();
 
                 foreach (formField formFieldItem in _initialized_formStorageList)

@@ -1,4 +1,4 @@
-using modelBinding;
+using static DorveDor.modelBinding;
 using models;
 using System;
 using System.Windows;

@@ -59,14 +59,14 @@ namespace DorveDor
 
 									switch ( fieldType )
 										{
-										case models . fieldDataType . number:
+										case models . fieldDataType . numeric:
 											number = tmp . Parse<Double> ( 0 );
 											if ( number == 0 )
 												usersDataRow [ reporter_data_outputName ] = DBNull . Value;
 											else
 												usersDataRow [ reporter_data_outputName ] = number;
 											break;
-										case models . fieldDataType . date:
+										case models . fieldDataType . datetime:
 											string outputFormatString = labRecordField . outputFormatString . ParseToString ( true );
 
 											if ( string . IsNullOrWhiteSpace ( outputFormatString ) )
@@ -112,7 +112,7 @@ namespace DorveDor
 							usersDataRow [ "Fax Ext." ] = _appUser . person . fax . extension . ParseToString ( true );
 
 						if ( usersDataTable . Columns . Contains ( "Email" ) )
-							usersDataRow [ "Email" ] = _appUser . person . title . ParseToString ( true );
+							usersDataRow [ "Email" ] = _appUser . person . email . ParseToString ( true );
 						}
 
 					usersDataTable . Rows . Add ( usersDataRow );
@@ -344,7 +344,7 @@ namespace DorveDor
 									outputName = outputName . Replace ( "'", "" );
 
 
-									if ( field . fieldType == models . fieldDataType . date )
+									if ( field . fieldType == models . fieldDataType . datetime )
 										{
 										formatValue = field . outputFormatString . ParseToString ( true );
 
@@ -461,7 +461,7 @@ namespace DorveDor
 							exporters . getFlatFile_outputNameValue
 								( field, settings, flatFileRecordSet . fields, record . fields, ref outputName, ref outputValue );
 
-							if ( field.fieldType == models.fieldDataType.date )
+							if ( field.fieldType == models.fieldDataType.datetime )
 								{
 								formatValue = field . outputFormatString . ParseToString ( true );
 
@@ -532,7 +532,7 @@ namespace DorveDor
 							exporters . getFlatFile_outputNameValue
 								( field, settings, flatFileRecordSet . fields, record . fields, ref outputName, ref outputValue );
 
-							if ( field.fieldType == models.fieldDataType.date )
+							if ( field.fieldType == models.fieldDataType.datetime )
 								{
 								formatValue = field . outputFormatString . ParseToString ( true );
 

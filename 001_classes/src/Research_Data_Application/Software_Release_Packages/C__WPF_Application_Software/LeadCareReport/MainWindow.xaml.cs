@@ -8,7 +8,7 @@ namespace DorveDor
     using System.Windows.Input;
     using Microsoft.Win32;
     using System.IO.Compression;
-    using modelBinding;
+    using static DorveDor.modelBinding;
     using models;
     using DorveDor;
 
@@ -100,7 +100,7 @@ namespace DorveDor
                             if (string.IsNullOrWhiteSpace(pfType_name))
                                 pfType_name = "Physician";
                             pfType_required = sessionInstance.sessionData.recordSchema.fieldIdentifiers.labRecord_required_fieldIDs.Contains("carephysician_id");
-                            fieldsPicker = DynamicFields.add_physicianFacility_ComboBoxField(fieldsGrid, physicianFacilityType.carePhysician, 0, pfType_name,
+                            fieldsPicker = DynamicFields.add_physicianFacility_ComboBoxField(fieldsGrid, physicianFacilityType.CarePhysician, 0, pfType_name,
                                 schemaField.displayHint, pfType_required, null, 100, 182);
                             carePhys_rendered = true;
                         }
@@ -112,7 +112,7 @@ namespace DorveDor
                             if (string.IsNullOrWhiteSpace(pfType_name))
                                 pfType_name = "Other Physician";
                             pfType_required = sessionInstance.sessionData.recordSchema.fieldIdentifiers.labRecord_required_fieldIDs.Contains("otherphysician_id");
-                            fieldsPicker = DynamicFields.add_physicianFacility_ComboBoxField(fieldsGrid, physicianFacilityType.otherPhysician, 0, pfType_name,
+                            fieldsPicker = DynamicFields.add_physicianFacility_ComboBoxField(fieldsGrid, physicianFacilityType.OtherPhysician, 0, pfType_name,
                                 schemaField.displayHint, pfType_required, null, 100, 182);
                             otherPhys_rendered = true;
                         }
@@ -124,7 +124,7 @@ namespace DorveDor
                             if (string.IsNullOrWhiteSpace(pfType_name))
                                 pfType_name = "Collection Facility";
                             pfType_required = sessionInstance.sessionData.recordSchema.fieldIdentifiers.labRecord_required_fieldIDs.Contains("collectionfacility_id");
-                            fieldsPicker = DynamicFields.add_physicianFacility_ComboBoxField(fieldsGrid, physicianFacilityType.collectionFacility, 0, pfType_name,
+                            fieldsPicker = DynamicFields.add_physicianFacility_ComboBoxField(fieldsGrid, physicianFacilityType.CollectionFacility, 0, pfType_name,
                                 schemaField.displayHint, pfType_required, null, 100, 182);
                             collectionFac_rendered = true;
                         }
@@ -136,7 +136,7 @@ namespace DorveDor
                             if (string.IsNullOrWhiteSpace(pfType_name))
                                 pfType_name = "Analysis Facility";
                             pfType_required = sessionInstance.sessionData.recordSchema.fieldIdentifiers.labRecord_required_fieldIDs.Contains("analysisfacility_id");
-                            fieldsPicker = DynamicFields.add_physicianFacility_ComboBoxField(fieldsGrid, physicianFacilityType.analysisFacility, 0, pfType_name,
+                            fieldsPicker = DynamicFields.add_physicianFacility_ComboBoxField(fieldsGrid, physicianFacilityType.AnalysisFacility, 0, pfType_name,
                                 schemaField.displayHint, pfType_required, null, 100, 182);
                             analysisFac_rendered = true;
                         }
@@ -148,7 +148,7 @@ namespace DorveDor
                             if (string.IsNullOrWhiteSpace(pfType_name))
                                 pfType_name = "Other Facility";
                             pfType_required = sessionInstance.sessionData.recordSchema.fieldIdentifiers.labRecord_required_fieldIDs.Contains("otherfacility_id");
-                            fieldsPicker = DynamicFields.add_physicianFacility_ComboBoxField(fieldsGrid, physicianFacilityType.otherFacility, 0, pfType_name,
+                            fieldsPicker = DynamicFields.add_physicianFacility_ComboBoxField(fieldsGrid, physicianFacilityType.OtherFacility, 0, pfType_name,
                                 schemaField.displayHint, pfType_required, null, 100, 182);
                             otherFac_rendered = true;
                         }
@@ -346,7 +346,7 @@ namespace DorveDor
             fieldDataType formFieldType = schemaField.fieldType;
             switch (formFieldType)
             { 
-                case fieldDataType.SELECTLIST: // lookup combo box:
+                case fieldDataType.list: // lookup combo box:
                     ComboBox listComboBox = null;
                     is_missingRenderInstructions = false;
                     string schemaItemList = schemaField.listName.ParseToString(true);
@@ -370,7 +370,7 @@ namespace DorveDor
                             labRecordForm.focusControl = listComboBox;
                     }
                     break;
-                case fieldDataType.DATE:
+                case fieldDataType.datetime:
                     DatePicker datePickerField = DynamicFields.add_DatePickerField(fieldsGrid, fieldID, 0, fieldLabel, fieldHint, fieldRequired, null, 100, 182);
                     if (!schemaField.allowEmpty)
                     {
@@ -419,31 +419,31 @@ namespace DorveDor
 
             switch (physFacType)
             { 
-                case physicianFacilityType.carePhysician:
+                case physicianFacilityType.CarePhysician:
                     layoutCol_1 = carePhys_grid_formFields_1;
                     layoutCol_2 = carePhys_grid_formFields_2;
                     layoutCol_3 = carePhys_grid_formFields_3;
                     boundForm = carePhysForm;
                     break;
-                case physicianFacilityType.otherPhysician:
+                case physicianFacilityType.OtherPhysician:
                     layoutCol_1 = otherPhys_grid_formFields_1;
                     layoutCol_2 = otherPhys_grid_formFields_2;
                     layoutCol_3 = otherPhys_grid_formFields_3;
                     boundForm = otherPhysForm;
                     break;
-                case physicianFacilityType.collectionFacility:
+                case physicianFacilityType.CollectionFacility:
                     layoutCol_1 = collectionFac_grid_formFields_1;
                     layoutCol_2 = collectionFac_grid_formFields_2;
                     layoutCol_3 = collectionFac_grid_formFields_3;
                     boundForm = collectionFacForm;
                     break;
-                case physicianFacilityType.analysisFacility:
+                case physicianFacilityType.AnalysisFacility:
                     layoutCol_1 = analysisFac_grid_formFields_1;
                     layoutCol_2 = analysisFac_grid_formFields_2;
                     layoutCol_3 = analysisFac_grid_formFields_3;
                     boundForm = analysisFacForm;
                     break;
-                case physicianFacilityType.otherFacility:
+                case physicianFacilityType.OtherFacility:
                     layoutCol_1 = otherFac_grid_formFields_1;
                     layoutCol_2 = otherFac_grid_formFields_2;
                     layoutCol_3 = otherFac_grid_formFields_3;

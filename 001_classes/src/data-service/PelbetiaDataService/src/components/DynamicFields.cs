@@ -1124,12 +1124,12 @@ namespace DorveDor
         {
             string controlName = string.Empty;
             switch (physFacType) {
-                case models.physicianFacilityType.carePhysician: controlName = "carePhysician_id"; break;
-                case models.physicianFacilityType.otherPhysician: controlName = "otherPhysician_id"; break;
-                case models.physicianFacilityType.collectionFacility: controlName = "collectionFacility_id"; break;
-                case models.physicianFacilityType.analysisFacility: controlName = "analysisFacility_id"; break;
-                case models.physicianFacilityType.otherFacility: controlName = "otherFacility_id"; break;
-                case models.physicianFacilityType.reportingFacility: controlName = "reportingFacility_id"; break;
+                case models.physicianFacilityType.CarePhysician: controlName = "carePhysician_id"; break;
+                case models.physicianFacilityType.OtherPhysician: controlName = "otherPhysician_id"; break;
+                case models.physicianFacilityType.CollectionFacility: controlName = "collectionFacility_id"; break;
+                case models.physicianFacilityType.AnalysisFacility: controlName = "analysisFacility_id"; break;
+                case models.physicianFacilityType.OtherFacility: controlName = "otherFacility_id"; break;
+                case models.physicianFacilityType.ReportingFacility: controlName = "reportingFacility_id"; break;
                 default:
                     return new ComboBox();
             }
@@ -1138,12 +1138,12 @@ namespace DorveDor
 
             physicianFacilitySelector_viewModel selector;
             switch (physFacType) {
-                case models.physicianFacilityType.carePhysician:    selector = MainWindow.carePhysList; break;
-                case models.physicianFacilityType.otherPhysician:   selector = MainWindow.otherPhysList; break;
-                case models.physicianFacilityType.collectionFacility: selector = MainWindow.collectionFacList; break;
-                case models.physicianFacilityType.analysisFacility: selector = MainWindow.analysisFacList; break;
-                case models.physicianFacilityType.otherFacility: selector = MainWindow.otherFacList; break;
-                default: selector = new physicianFacilitySelector_viewModel(models.physicianFacilityType.reportingFacility); break;
+                case models.physicianFacilityType.CarePhysician:    selector = MainWindow.carePhysList; break;
+                case models.physicianFacilityType.OtherPhysician:   selector = MainWindow.otherPhysList; break;
+                case models.physicianFacilityType.CollectionFacility: selector = MainWindow.collectionFacList; break;
+                case models.physicianFacilityType.AnalysisFacility: selector = MainWindow.analysisFacList; break;
+                case models.physicianFacilityType.OtherFacility: selector = MainWindow.otherFacList; break;
+                default: selector = new physicianFacilitySelector_viewModel(models.physicianFacilityType.ReportingFacility); break;
             }
 
             Binding bindToSource = new Binding();

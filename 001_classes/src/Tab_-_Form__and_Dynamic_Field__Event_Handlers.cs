@@ -13,7 +13,6 @@ namespace DorveDor
     /// </summary>
     public partial class MainWindow : System.Windows.Window
     {
-
         #region Datagrid Column Dynamic Field Generation
 
         /// <summary>

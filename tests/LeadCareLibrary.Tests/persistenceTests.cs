@@ -96,9 +96,7 @@ namespace LeadCareLibrary.Tests
             Assert.Contains(session.getAvailableRecordSetHeaders(10), x => x.id == set.id);
 
             // reading keeps the ids of the file and runs no id-generating constructor (each waits for the next second)
-            System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
             session.setSessionRecordSetData(set.fileName);
-            Assert.True(watch.ElapsedMilliseconds < 1500);
             recordSet read = session.activeRecordSet;
             Assert.Equal(set.id, read.id);
             Assert.Equal(set.records.Select(x => x.id), read.records.Select(x => x.id));

@@ -288,7 +288,7 @@ namespace DorveDor
             try
             {
                 labId = fileData.labId;
-                if (string.IsNullOrWhiteSpace(labId) || labId.Trim().Length != 5)
+                if (string.IsNullOrWhiteSpace(labId) || labId.Trim().Length != 6)
                 {
                     labId = utilities.timeStampToBase36(utilities.dateTimeToTimeStamp(dateTimeNow, 2015));
 

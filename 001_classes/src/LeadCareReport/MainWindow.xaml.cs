@@ -86,7 +86,7 @@ namespace DorveDor {
 
         //focus on dataGrid
         private void tabControl_tabItm_AllRecords_TabSelected(object sender, RoutedEventArgs e) {
-            if ((sender as TabItem).Name == "tabItm_allRecords") {
+            if (e.OriginalSource == sender && (sender as TabItem).Name == "tabItm_allRecords") {
                 dg_labRecords.Focus();
 
                 //restore selected record in dg
@@ -115,7 +115,7 @@ namespace DorveDor {
 
         //prompt for openForm if activeRecordSet is null
         private void tabControl_tabItm_labRecord_TabSelected(object sender, RoutedEventArgs e) {
-            if ((sender as TabItem).Name == "tabItm_labRecord") {
+            if (e.OriginalSource == sender && (sender as TabItem).Name == "tabItm_labRecord") {
                 MainWindow window = (MainWindow)Application.Current.MainWindow;
                 if (sessionInstance.sessionData.activeRecordSet == null) {
                     window.btn_labRec_save.IsEnabled = false;
@@ -272,7 +272,7 @@ namespace DorveDor {
 
         //focus the top tab item
         private void tabControl_tabItm_physFac_TabSelected(object sender, RoutedEventArgs e) {
-            if ((sender as TabItem).Name == "tabItm_physFac") {
+            if (e.OriginalSource == sender && (sender as TabItem).Name == "tabItm_physFac") {
                 string activeTabItem_physFac = string.Empty;
                 Control firstTabField = null;
 
@@ -319,7 +319,7 @@ namespace DorveDor {
 
         //focus on controlField
         private void tabControl_physFac_tabItm_carePhys_TabSelected(object sender, RoutedEventArgs e) {
-            if ((sender as TabItem).Name == "tabItm_carePhys" && carePhysForm != null) {
+            if (e.OriginalSource == sender && (sender as TabItem).Name == "tabItm_carePhys" && carePhysForm != null) {
                 Control firstField = carePhysForm.focusControl;
                 if (firstField != null) {
                     this.Dispatcher.BeginInvoke(new Action(() => {
@@ -331,7 +331,7 @@ namespace DorveDor {
 
         //focus on controlField
         private void tabControl_physFac_tabItm_otherPhys_TabSelected(object sender, RoutedEventArgs e) {
-            if ((sender as TabItem).Name == "tabItm_otherPhys" && otherPhysForm != null) {
+            if (e.OriginalSource == sender && (sender as TabItem).Name == "tabItm_otherPhys" && otherPhysForm != null) {
                 Control firstField = otherPhysForm.focusControl;
                 if (firstField != null) {
                     this.Dispatcher.BeginInvoke(new Action(() => {
@@ -343,7 +343,7 @@ namespace DorveDor {
 
         //focus on controlField
         private void tabControl_physFac_tabItm_collectionFac_TabSelected(object sender, RoutedEventArgs e) {
-            if ((sender as TabItem).Name == "tabItm_collectionFac" && collectionFacForm != null) {
+            if (e.OriginalSource == sender && (sender as TabItem).Name == "tabItm_collectionFac" && collectionFacForm != null) {
                 Control firstField = collectionFacForm.focusControl;
                 if (firstField != null) {
                     this.Dispatcher.BeginInvoke(new Action(() => {
@@ -355,7 +355,7 @@ namespace DorveDor {
 
         //focus on controlField
         private void tabControl_physFac_tabItm_analysisFac_TabSelected(object sender, RoutedEventArgs e) {
-            if ((sender as TabItem).Name == "tabItm_analysisFac" && analysisFacForm != null) {
+            if (e.OriginalSource == sender && (sender as TabItem).Name == "tabItm_analysisFac" && analysisFacForm != null) {
                 Control firstField = analysisFacForm.focusControl;
                 if (firstField != null) {
                     this.Dispatcher.BeginInvoke(new Action(() => {
@@ -367,7 +367,7 @@ namespace DorveDor {
 
         //focus on controlField
         private void tabControl_physFac_tabItm_otherFac_TabSelected(object sender, RoutedEventArgs e) {
-            if ((sender as TabItem).Name == "tabItm_otherFac" && otherFacForm != null) {
+            if (e.OriginalSource == sender && (sender as TabItem).Name == "tabItm_otherFac" && otherFacForm != null) {
                 Control firstField = otherFacForm.focusControl;
                 if (firstField != null) {
                     this.Dispatcher.BeginInvoke(new Action(() => {
@@ -379,7 +379,7 @@ namespace DorveDor {
 
         //populateForm from session
         private void tabControl_physFac_tabItm_reportingFac_TabSelected(object sender, RoutedEventArgs e) {
-            if ((sender as TabItem).Name == "tabItm_reportingFac" && reportingFacForm != null) {
+            if (e.OriginalSource == sender && (sender as TabItem).Name == "tabItm_reportingFac" && reportingFacForm != null) {
                 reportingFacForm.trySave_formState();
 
                 if (!reportingFacForm.isChanged) {
@@ -405,7 +405,7 @@ namespace DorveDor {
 
         //focus on controlField
         private void tabControl_tabItm_appUser_TabSelected(object sender, RoutedEventArgs e) {
-            if ((sender as TabItem).Name == "tabItm_appUser") {
+            if (e.OriginalSource == sender && (sender as TabItem).Name == "tabItm_appUser") {
                 Control firstField = appUserForm.focusControl;
                 if (firstField != null) {
                     this.Dispatcher.BeginInvoke(new Action(() => {

@@ -117,6 +117,7 @@ namespace DorveDor
             mainWindow.txbl_allRecords_title.Text = recordSetName;
 
             mainWindow.loadLabRecordForm();
+            mainWindow.btn_labRec_save.IsEnabled = session.activeRecordSet != null;
         }
 
         private void applySettings(bool regionChanged, bool belowDetectionValueChanged, string newRegionAbbrev, string newBelowDetectionValue)

@@ -1948,6 +1948,11 @@ namespace DorveDor
                         }
                     }
 
+                    if (dataEntryMode == FormEntryMode.New)
+                    {
+                        sessionInstance.sessionData.activeRecordSet.records.Add(_initialized_model);
+                    }
+
                     // refer to current changes before saving...
                     MainWindow mw = (MainWindow)System.Windows.Application.Current.MainWindow;
 
@@ -1958,8 +1963,6 @@ namespace DorveDor
                     {
                         if (dataEntryMode == FormEntryMode.New)
                         {
-                            sessionInstance.sessionData.activeRecordSet.records.Add(_initialized_model);
-
                             dataEntryMode = FormEntryMode.Edit;
 
                             mw.txbl_labRec_title.Text = "Lab Record: " + getCurrentModel_NameOrIdentifier();

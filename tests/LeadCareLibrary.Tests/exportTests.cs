@@ -16,8 +16,8 @@ namespace LeadCareLibrary.Tests
     [Collection("session")]
     public class exportTests
     {
-        private static readonly string[] usHeader = { "PAT_LAST", "PAT_FIRST", "PAT_DOB", "PAT_SEX", "PAT_ADDR", "PAT_CITY", "PAT_COUNTY", "PAT_ZIP", "COLL_DATE", "RESULT_BDL", "RESULT", "RESULT_ADL", "PHYSICIAN", "SOURCE" };
-        private static readonly string[] doeRow = { "Doe", "Jane", "03/04/2020", "F", "1 Main St", "Dover", "Kent", "19901", "11/02/2026", "N", "5.1", "N", "Dr. Ann Lee", "LAB" };
+        private static readonly string[] usHeader = { "PAT_LAST", "PAT_FIRST", "PAT_DOB", "PAT_SEX", "PAT_ADDR", "PAT_CITY", "PAT_COUNTY", "PAT_ZIP", "COLL_DATE", "RESULT_BDL", "RESULT", "RESULT_ADL", "PHYSICIAN", "OTHER_PHYS", "COLL_FAC", "ANLYS_FAC", "OTHER_FAC", "SOURCE" };
+        private static readonly string[] doeRow = { "Doe", "Jane", "03/04/2020", "F", "1 Main St", "Dover", "Kent", "19901", "11/02/2026", "N", "5.1", "N", "Dr. Ann Lee", "", "", "", "", "LAB" };
         private static recordSet exportSet;
         private static physicianFacility physician;
 
@@ -65,6 +65,43 @@ namespace LeadCareLibrary.Tests
         private static string exported(string fileName)
         {
             return Path.Combine(appInstance.appData.allUsersExportPath, fileName);
+        }
+
+        [Fact]
+        public void everyPhysicianFacilityKind_isOfferedByTheUsSchema_savedReadBack_andNamedInTheExport()
+        {
+            schemaFieldIdentifiersCollection ids = session.recordSchema.fieldIdentifiers;
+            Assert.True(ids.has_carePhysician_fieldIDs && ids.has_otherPhysician_fieldIDs && ids.has_collectionFacility_fieldIDs
+                && ids.has_analysisFacility_fieldIDs && ids.has_otherFacility_fieldIDs);
+            physicianFacilitySettings kindsOffered = session.recordSchema.physicianFacilitySettings;
+            Assert.True(kindsOffered.otherPhysician_data && kindsOffered.collectionFacility_data && kindsOffered.analysisFacility_data && kindsOffered.otherFacility_data);
+
+            string[][] kinds = {
+                new[] { "carePhysician_", "fullName", "Dr. Cara Care" }, new[] { "otherPhysician_", "fullName", "Dr. Otto Other" },
+                new[] { "collectionFacility_", "facilityName", "Draw Station" }, new[] { "analysisFacility_", "facilityName", "Lead Lab" },
+                new[] { "otherFacility_", "facilityName", "Well Clinic" } };
+            physicianFacilityType[] types = { physicianFacilityType.CarePhysician, physicianFacilityType.OtherPhysician,
+                physicianFacilityType.CollectionFacility, physicianFacilityType.AnalysisFacility, physicianFacilityType.OtherFacility };
+            labRecord record = new labRecord(session.userId);
+            for (int i = 0; i < kinds.Length; i++)
+            {
+                physicianFacility physFac = new physicianFacility(new List<physicianFacilityType> { types[i] });
+                physFac.setValue_byIdentifier(kinds[i][0] + kinds[i][1], kinds[i][2]);
+                session.facilityData.physiciansFacilities.Add(physFac);
+                record.setValue_byIdentifier(kinds[i][0] + "id", physFac.id);
+            }
+            Assert.True(session.facilityData.save());
+            session.facilityData.physiciansFacilities.Clear();
+            Assert.True(session.facilityData.load());
+
+            recordSet set = new recordSet(session.userId);
+            set.records.Add(record);
+            Assert.True(exporters.export_toExcel_xlsx(set, "kinds.xlsx"));
+            using (ExcelPackage package = new ExcelPackage(new FileInfo(exported("kinds.xlsx"))))
+            {
+                ExcelWorksheet sheet = package.Workbook.Worksheets["LabRecords"];
+                Assert.Equal(kinds.Select(x => x[2]), Enumerable.Range(13, 5).Select(x => sheet.Cells[2, x].Text));
+            }
         }
 
         [Fact]
@@ -133,7 +170,7 @@ namespace LeadCareLibrary.Tests
             string[] lines = File.ReadAllText(exported("set.fixed.txt")).Split('\n');
             Assert.Equal(3, lines.Length);
             Assert.Equal("Doe                 Jane           03/04/2020F1 Main St                     Dover               Kent                19901"
-                + "11/02/2026N5.1  NDr. Ann Lee                   LAB   ", lines[0]);
+                + "11/02/2026N5.1  NDr. Ann Lee                   " + new string(' ', 4 * 30) + "LAB   ", lines[0]);
             Assert.Equal(lines[0].Length, lines[1].Length);
         }
 

@@ -207,6 +207,24 @@ namespace LeadCareLibrary.Tests
         }
 
         [Fact]
+        public void aLabRecordsFlatFile_namesOnlyItsOwnRecorder_andThePatientsCompletedAge()
+        {
+            labRecord record = new labRecord("removed-user");
+            record.setValue_byIdentifier("patient_dateOfBirth", DateTime.Today.AddYears(-5).AddDays(1));
+
+            List<formField> fields = new flatFileRecordData.flatFileLabRecord(record).fields;
+            Assert.DoesNotContain(fields, x => x.identifier.StartsWith("recorder_"));
+            Assert.Equal("4", fields.getValue_byIdentifier("patient_ageInYears"));
+            Assert.Equal("59", fields.getValue_byIdentifier("patient_ageInMonths"));
+        }
+
+        [Fact]
+        public void anExportFileName_keepsItsRealExtension()
+        {
+            Assert.Equal("lead.results_Nov.xlsx", "lead.results Nov.xlsx".ToValidFileSystemName(60));
+        }
+
+        [Fact]
         public void aFailedExport_returnsFalse()
         {
             Assert.False(exporters.export_toExcel_xls(exportSet, Path.Combine("no-such-folder", "set.xls")));

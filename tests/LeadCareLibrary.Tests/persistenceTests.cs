@@ -95,7 +95,7 @@ namespace LeadCareLibrary.Tests
             Assert.Empty(header.records);
             Assert.Contains(session.getAvailableRecordSetHeaders(10), x => x.id == set.id);
 
-            // reading keeps the ids of the file and runs no id-generating constructor (each waits for the next second)
+            // reading keeps the ids of the file and runs no id-generating constructor (the record set's waits for the next second)
             session.setSessionRecordSetData(set.fileName);
             recordSet read = session.activeRecordSet;
             Assert.Equal(set.id, read.id);
@@ -149,6 +149,14 @@ namespace LeadCareLibrary.Tests
             Assert.Empty(il.cities);
             fileIO.readCitiesPostCodes_fromFile("US", "USA", "IL", ref scope);
             Assert.Equal(geoCityScope.NoCities, scope);
+
+            // a country whose cities are kept at the country level
+            File.WriteAllText(Path.Combine(appInstance.appData.dataRootPath, "geodata", "XX_cities.json"),
+                "[{\"name\":\"Zell\",\"postcodes\":[\"200\"]},{\"name\":\"Aue\",\"postcodes\":[\"100\",\"101\"]}]");
+            geoCountry xx = new geoCountry("XX", "XXX", "Country");
+            xx.loadCitiesPostalCodes();
+            Assert.Equal(new[] { "Aue", "Zell" }, xx.cities.Select(x => x.name));
+            Assert.Equal(new[] { "100", "101", "200" }, xx.postcodes);
         }
 
         #endregion jobs
@@ -190,6 +198,28 @@ namespace LeadCareLibrary.Tests
             session.updateSessionStorageObject();
             session.sessionStorageData.save();
             session.loadRegionalData();
+        }
+
+        [Fact]
+        public void prohibitedStrings_areAnInputRule_fromTheFirstRead()
+        {
+            labRecordField field = new labRecordField { prohibitedStrings = "N/A|unknown" };
+            Assert.True(field.hasInputRules);
+            Assert.Equal(new[] { "N/A", "unknown" }, field.prohibitedStringsList);
+        }
+
+        [Fact]
+        public void localTimesRoundTripThroughTimeStamps_andMillisecondIdsDoNotWaitForTheNextSecond()
+        {
+            DateTime local = new DateTime(2026, 7, 1, 12, 30, 15, DateTimeKind.Local);
+            Assert.Equal(local, utilities.timeStampToDateTime(utilities.dateTimeToTimeStamp(local)));
+
+            List<string> ids = new List<string>();
+            System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+            while (watch.ElapsedMilliseconds < 1000)
+                ids.Add(appInstance.getLongId_uniqueToMillisecond());
+            Assert.True(ids.Count > 2);
+            Assert.Equal(ids.Count, ids.Distinct().Count());
         }
 
         #endregion rules

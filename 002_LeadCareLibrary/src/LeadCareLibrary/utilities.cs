@@ -17,7 +17,7 @@ namespace DorveDor
         public static int dateTimeToTimeStamp(DateTime datetime, int zeroYear = 1970)
         {
             var d1 = new DateTime(zeroYear, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-            return (int)(datetime - d1).TotalSeconds;
+            return (int)(datetime.ToUniversalTime() - d1).TotalSeconds;
         }
 
         /// <summary>

@@ -291,6 +291,10 @@ namespace models {
                     }
 
                 }
+            } else {
+                // Cities/postcodes data at the country level
+                this.cities = _cities.OrderBy(x => x.name).ToList();
+                this.postcodes = _cities.SelectMany(x => x.postcodes).OrderBy(x => x).ToList();
             }
         }
     }

@@ -78,12 +78,13 @@ namespace models {
             if (this.dateOfBirth.HasValue) {
                 int dobM = this.dateOfBirth.Value.Month;
                 var mod = DateTime.Now.Month - dobM;
-                if (mod > 0) {
+                if (DateTime.Now.Day < this.dateOfBirth.Value.Day) { mod--; }
+                if (mod >= 0) {
                     age = this.ageInYears() * 12;
                     age += mod;
                 } else {
                     mod = mod + 12;
-                    age = (this.ageInYears()-1) * 12;
+                    age = this.ageInYears() * 12;
                     age += mod;
                 }
             }
@@ -95,6 +96,7 @@ namespace models {
             if (this.dateOfBirth.HasValue) {
                 int dobY = this.dateOfBirth.Value.Year;
                 age = DateTime.Now.Year - dobY;
+                if (this.dateOfBirth.Value.Date > DateTime.Now.Date.AddYears(-age)) { age--; }
                 if (age < 0) { age = 0; }
             }
             return age;

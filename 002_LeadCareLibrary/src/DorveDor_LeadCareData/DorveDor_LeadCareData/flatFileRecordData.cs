@@ -31,7 +31,7 @@ namespace models
             if (userType == flatFileUserType.recordSet_exporter) fieldPrefix = "reporter_";
 
             appUser appUserData = DorveDor.sessionInstance.sessionData.usersData.appUsers.Find(x => x.id == appUserId);
-            if (appUserData == null)
+            if (appUserData == null && userType == flatFileUserType.recordSet_exporter)
             {
                 appUserData = DorveDor.sessionInstance.sessionData.usersData.appUsers.Find(x => x.id == DorveDor.sessionInstance.sessionData.userId);
             }

@@ -212,7 +212,7 @@ namespace DorveDor
                 string[] filenameParts = new string[] { };
                 filenameParts = retVal.Split(delimiters, StringSplitOptions.RemoveEmptyEntries);
 
-                string fileName = filenameParts[0];
+                string fileName = string.Join(".", filenameParts, 0, Math.Max(1, filenameParts.Length - 1));
                 if (fileName.Length > maxNamePartLength)
                 {
                     fileName = fileName.Substring(0, maxNamePartLength);
@@ -220,9 +220,9 @@ namespace DorveDor
 
                 if (filenameParts.Length > 1)
                 {
-                    if (!string.IsNullOrWhiteSpace(filenameParts[1]))
+                    if (!string.IsNullOrWhiteSpace(filenameParts[filenameParts.Length - 1]))
                     {
-                        retVal = fileName + "." + filenameParts[1];
+                        retVal = fileName + "." + filenameParts[filenameParts.Length - 1];
                     }
                 }
 

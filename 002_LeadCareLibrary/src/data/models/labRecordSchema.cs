@@ -162,7 +162,7 @@ namespace models
                 {
                     this._prohibitedInputStrings = new List<string>();
                 }
-                else if (this._prohibitedInputStrings.Count == 0 && !string.IsNullOrWhiteSpace(this.prohibitedStrings))
+                if (this._prohibitedInputStrings.Count == 0 && !string.IsNullOrWhiteSpace(this.prohibitedStrings))
                 {
                     char[] delim = { '|' };
                     string[] delimted = this.prohibitedStrings.Split(delim, StringSplitOptions.RemoveEmptyEntries);

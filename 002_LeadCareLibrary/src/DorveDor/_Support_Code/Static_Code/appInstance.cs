@@ -133,7 +133,7 @@ namespace DorveDor
 
         public static string getLongId_uniqueToMillisecond()
         {
-            return appInstance.appData.getTimeStampBase36Id() + appInstance.appData.getPrecisionBase36Id();
+            return utilities.timeStampToBase36(utilities.dateTimeToTimeStamp(DateTime.Now, 2015)) + appInstance.appData.getPrecisionBase36Id();
         }
         #endregion
 

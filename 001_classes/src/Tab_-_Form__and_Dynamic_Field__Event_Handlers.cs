@@ -61,7 +61,7 @@ namespace DorveDor
             {
                 // Attempt to get list that will be used to populate this combo box (field).
                 itemList currentList = sessionInstance.sessionData.listData.lists.Find(x => x.listName.ToLower() == listName.ToLower());
-                if (currentList.items.Count == 0) { isComboBox = false; }
+                if (currentList == null || currentList.items.Count == 0) { isComboBox = false; }
                 else
                 {
                     // List is good, add the combo box for this field.

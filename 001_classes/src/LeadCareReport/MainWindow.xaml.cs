@@ -185,6 +185,7 @@ namespace DorveDor {
                             }
                         }
                     }
+                    return; // the prompt has been shown once; the check below must not show it again
                 }
                 else {
                     Control firstField = labRecordForm.focusControl;

@@ -255,6 +255,7 @@ namespace DorveDor
                                     {
                                         throw new IOException("Compressed entry resolves outside of the data files folder.");
                                     }
+                                    Directory.CreateDirectory(Path.GetDirectoryName(rotFilePath));
                                     entry.ExtractToFile(rotFilePath, true);
                                 }
                             }
@@ -473,6 +474,7 @@ namespace DorveDor
                     foreach (DirectoryInfo subDir in subDirs)
                     {
                         recursiveDir = Path.Combine(destDir, subDir.Name);
+                        Directory.CreateDirectory(recursiveDir);
                         if (!CopyAndOverwriteDirectory(subDir.FullName, recursiveDir)) { retBool = false; }
                     }
                 }

@@ -77,24 +77,26 @@ namespace DorveDor
         {
             appInstance.appData.statusMessage = "Creating the new RecordSet";
 
+            List<labRecord> incompleteRecords = null;
             if (copyIncompleteRecords || moveIncompleteRecords)
             {
                 int completeCount = 0, incompleteCount = 0;
-                List<labRecord> incompleteRecords = null;
                 dataBinding.labRecords_getRecordsCounts_withIncompleteRecords(ref completeCount, ref incompleteCount, ref incompleteRecords);
 
                 newRecordSet.records.AddRange(incompleteRecords);
-                if (moveIncompleteRecords)
-                {
-                    incompleteRecords.ForEach(x => session.activeRecordSet.records.Remove(x));
-                    if (!session.activeRecordSet.save())
-                        throw new InvalidOperationException("The active RecordSet could not be saved.");
-                    dataBinding.BindLabRecords(mainWindow.dg_labRecords);
-                }
             }
 
             if (!newRecordSet.save())
                 throw new InvalidOperationException("The new RecordSet could not be saved.");
+
+            // moved records leave the active RecordSet only once the new RecordSet holds them on file
+            if (moveIncompleteRecords)
+            {
+                incompleteRecords.ForEach(x => session.activeRecordSet.records.Remove(x));
+                if (!session.activeRecordSet.save())
+                    throw new InvalidOperationException("The active RecordSet could not be saved.");
+                dataBinding.BindLabRecords(mainWindow.dg_labRecords);
+            }
 
             if (openNow)
                 openRecordSet(newRecordSet.fileName);

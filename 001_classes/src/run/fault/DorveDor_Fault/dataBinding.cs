@@ -474,7 +474,42 @@ namespace DorveDor
 							else
 								{
 								if ( string . IsNullOrWhiteSpace ( outputValue ) )
-									isIncomplete = true;
+									{
+									if ( field . fieldIdentifier . ToLower () == "testresult_resultvalue" )
+										{
+										string belowDetection = record . getValue_byIdentifier ( "testResult_resultBelowDetection" );
+										string aboveDetection = record . getValue_byIdentifier ( "testResult_resultAboveDetection" );
+										bool bd, ad;
+
+										if ( belowDetection == sessionInstance . sessionData . settingsData . getSetting ( "belowdetectiontrue" ) )
+											{
+											bd = true;
+											ad = false;
+											}
+										else if ( aboveDetection == sessionInstance . sessionData . settingsData . getSetting ( "abovedetectiontrue" ) )
+											{
+											ad = true;
+											bd = false;
+											}
+										else
+											{
+											if ( belowDetection == sessionInstance . sessionData . settingsData . getSetting ( "belowdetectionfalse" ) )
+												bd = false;
+											else
+												bd = belowDetection . Parse<bool> ( false );
+
+											if ( aboveDetection == sessionInstance . sessionData . settingsData . getSetting ( "abovedetectionfalse" ) )
+												ad = false;
+											else
+												ad = aboveDetection . Parse<bool> ( false );
+											}
+
+										if ( !bd && !ad )
+											isIncomplete = true;
+										}
+									else
+										isIncomplete = true;
+									}
 								}
 
 							if ( !field.allowEmpty && isIncomplete )

@@ -681,7 +681,7 @@ namespace DorveDor
 
             RadioButton belowDetectionRB_field = new RadioButton();
             belowDetectionRB_field.Name = fieldsPrefix + "resultBelowDetection_True";
-            belowDetectionRB_field.GroupName = "resultDetection";
+            belowDetectionRB_field.GroupName = fieldsPrefix + "resultDetection";
             belowDetectionRB_field.IsChecked = false;
             belowDetectionRB_field.VerticalAlignment = System.Windows.VerticalAlignment.Center;
             belowDetectionRB_field.HorizontalAlignment = System.Windows.HorizontalAlignment.Right;
@@ -713,7 +713,7 @@ namespace DorveDor
 
             RadioButton withinRangeRB_field = new RadioButton();
             withinRangeRB_field.Name = fieldsPrefix + "resultDetected_True";
-            withinRangeRB_field.GroupName = "resultDetection";
+            withinRangeRB_field.GroupName = fieldsPrefix + "resultDetection";
             withinRangeRB_field.IsChecked = true;
             withinRangeRB_field.VerticalAlignment = System.Windows.VerticalAlignment.Center;
             withinRangeRB_field.HorizontalAlignment = System.Windows.HorizontalAlignment.Right;
@@ -751,7 +751,7 @@ namespace DorveDor
 
             RadioButton aboveDetectionRB_field = new RadioButton();
             aboveDetectionRB_field.Name = fieldsPrefix + "resultAboveDetection_True";
-            aboveDetectionRB_field.GroupName = "resultDetection";
+            aboveDetectionRB_field.GroupName = fieldsPrefix + "resultDetection";
             aboveDetectionRB_field.IsChecked = false;
             aboveDetectionRB_field.VerticalAlignment = System.Windows.VerticalAlignment.Center;
             aboveDetectionRB_field.HorizontalAlignment = System.Windows.HorizontalAlignment.Right;
@@ -970,7 +970,7 @@ namespace DorveDor
             if (String.IsNullOrWhiteSpace(selectedValue)) {
                 combBxField.SelectedIndex = 0;
             } else {
-                combBxField.Text = selectedValue;
+                combBxField.SelectedValue = selectedValue;
             }
             if (isEditable) {
                 combBxField.IsEditable = true;
@@ -1015,7 +1015,7 @@ namespace DorveDor
             if (String.IsNullOrWhiteSpace(selectedValue)) {
                 combBxField.SelectedIndex = 0;
             } else {
-                combBxField.Text = selectedValue;
+                combBxField.SelectedValue = selectedValue;
             }
             if (isEditable) {
                 combBxField.IsEditable = true;
@@ -1046,7 +1046,7 @@ namespace DorveDor
             if (String.IsNullOrWhiteSpace(selectedValue)) {
                 combBxField.SelectedIndex = 0;
             } else {
-                combBxField.Text = selectedValue;
+                combBxField.SelectedValue = selectedValue;
             }
             if (isEditable) {
                 combBxField.IsEditable = true;

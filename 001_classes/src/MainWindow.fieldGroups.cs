@@ -24,14 +24,14 @@ namespace DorveDor
             }
             if (_fieldIds.Contains(fieldsPrefix + "firstname") && _fieldIds.Contains(fieldsPrefix + "lastname"))
             {
-                DynamicFields.middleNameRenderType _MMNType = DynamicFields.middleNameRenderType.NoMiddle;
+                DynamicFields.middleNameRenderType middleNameType = DynamicFields.middleNameRenderType.NoMiddle;
                 if (_fieldIds.Contains(fieldsPrefix + "middlename"))
                 {
-                    _MMNType = DynamicFields.middleNameRenderType.MiddleName;
+                    middleNameType = DynamicFields.middleNameRenderType.MiddleName;
                 }
                 else if (_fieldIds.Contains(fieldsPrefix + "middleinit"))
                 {
-                    _MMNType = DynamicFields.middleNameRenderType.MiddleInit;
+                    middleNameType = DynamicFields.middleNameRenderType.MiddleInit;
                 }
                 _required = false;
 
@@ -41,7 +41,7 @@ namespace DorveDor
                 }
 
                 List<Control> _controls = DynamicFields.add_BasicNameFields(
-                  gridColumn, fieldsPrefix, defaultUserNameLabel, null /* prefix */, _MMNType, _required
+                  gridColumn, fieldsPrefix, defaultUserNameLabel, null /* prefix */, middleNameType, _required
                     , null /* mainLabel */, null /* subLabel */, null /* labelHint */
                     , 100 /* labelWidth */, 182 /* controlWidth */
                 );
@@ -139,7 +139,7 @@ namespace DorveDor
 
                     List<Control> _controls = DynamicFields.add_BasicPhoneFields(
                       gridColumn, fieldsPrefix + "phone", _label, true /* number pad keyboard */, _extNumKeyboard, _required
-                      , null /* maintLabel */, null /* subLabel */, null /* labelHint */
+                      , null /* mainLabel */, null /* subLabel */, null /* labelHint */
                         , 100 /* labelWidth */, 95 /* last control width */
                     );
                     foreach (Control _control in _controls)
@@ -231,7 +231,7 @@ namespace DorveDor
 
                     List<Control> _controls = DynamicFields.add_BasicPhoneFields(
                       gridColumn, fieldsPrefix + "fax", _label, true /* number pad keyboard */, _extNumKeyboard, _required
-                      , null /* maintLabel */, null /* subLabel */, null /* labelHint */
+                      , null /* mainLabel */, null /* subLabel */, null /* labelHint */
                         , 100 /* labelWidth */, 95 /* last control width */
                     );
                     foreach (Control _control in _controls)

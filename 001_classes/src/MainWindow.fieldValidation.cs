@@ -83,13 +83,13 @@ namespace DorveDor
 
                         if (!string.IsNullOrWhiteSpace(confgField.prohibitedStrings))
                         {
-                            foreach (string prhbtStr in confgField.prohibitedStringsList)
+                            foreach (string prohibitedString in confgField.prohibitedStringsList)
                             {
 
                                 if (cntrl is System.Windows.Controls.TextBox)
                                 {
                                     TextBox fldTextBox = (TextBox)cntrl;
-                                    fldTextBox.Text = fldTextBox.Text.Replace(prhbtStr, "");
+                                    fldTextBox.Text = fldTextBox.Text.Replace(prohibitedString, "");
                                 }
 
                                 if (cntrl is System.Windows.Controls.ComboBox)
@@ -100,7 +100,7 @@ namespace DorveDor
                                     if (!string.IsNullOrWhiteSpace(fldValue) 
                                         && !fldValue.StartsWith("Please ") && !fldValue.StartsWith("Select "))
                                     {
-                                        fldComboBox.Text = fldValue.Replace(prhbtStr, "");
+                                        fldComboBox.Text = fldValue.Replace(prohibitedString, "");
                                     }
                                 }
                             }
@@ -500,9 +500,9 @@ namespace DorveDor
                     isValidLabTestDate(datePickerField, fldName);
                 }
             }
-            catch (Exception dtPmrE)
+            catch (Exception ex)
             {
-                logging.log_exception("form_events.validateLabTestDatePicker_OnTextChanged : Failed on validating date field \"" + fldName + "\" on text changed.", dtPmrE);
+                logging.log_exception("form_events.validateLabTestDatePicker_OnTextChanged : Failed on validating date field \"" + fldName + "\" on text changed.", ex);
             }
         }
 
@@ -642,7 +642,7 @@ namespace DorveDor
         public void validateResultValueRadioBtn_OnChecked(object sender, RoutedEventArgs e)
         {
             RadioButton radioBtn = (RadioButton)sender; TextBox resltValTxtBx = null; string _resltTxtBx_Name = "testResult_resultValue";
-            bool isRflRqrdFld = false;
+            bool isResultValueRequired = false;
 
             try
             {
@@ -651,10 +651,10 @@ namespace DorveDor
 
                 if (confgField != null)
                 {
-                    isRflRqrdFld = !confgField.allowEmpty;
+                    isResultValueRequired = !confgField.allowEmpty;
                 }
 
-                if (isRflRqrdFld)
+                if (isResultValueRequired)
                 {
                     if (radioBtn.Name.ToLower() == "testresult_resultdetected_true")
                     {

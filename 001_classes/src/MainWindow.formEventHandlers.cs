@@ -793,7 +793,7 @@ namespace DorveDor
             string value = string.Empty;
             string fieldIdentifier = cntrl.Name.ToLower();
 
-            models.schemaFieldIdentifiersCollection schemaIdColletion = sessionInstance.sessionData.recordSchema.fieldIdentifiers;
+            models.schemaFieldIdentifiersCollection schemaIdCollection = sessionInstance.sessionData.recordSchema.fieldIdentifiers;
             List<string> required_fieldIDs;
             bool currentFieldIsRequired = false;
 
@@ -806,28 +806,28 @@ namespace DorveDor
                 switch (modelType)
                 {
                     case ModelType.appUser:
-                        required_fieldIDs = schemaIdColletion.appUser_required_fieldIDs;
+                        required_fieldIDs = schemaIdCollection.appUser_required_fieldIDs;
                         break;
                     case ModelType.carePhysician:
-                        required_fieldIDs = schemaIdColletion.carePhysician_required_fieldIDs;
+                        required_fieldIDs = schemaIdCollection.carePhysician_required_fieldIDs;
                         break;
                     case ModelType.otherPhysician:
-                        required_fieldIDs = schemaIdColletion.otherPhysician_required_fieldIDs;
+                        required_fieldIDs = schemaIdCollection.otherPhysician_required_fieldIDs;
                         break;
                     case ModelType.collectionFacility:
-                        required_fieldIDs = schemaIdColletion.collectionFacility_required_fieldIDs;
+                        required_fieldIDs = schemaIdCollection.collectionFacility_required_fieldIDs;
                         break;
                     case ModelType.analysisFacility:
-                        required_fieldIDs = schemaIdColletion.analysisFacility_required_fieldIDs;
+                        required_fieldIDs = schemaIdCollection.analysisFacility_required_fieldIDs;
                         break;
                     case ModelType.reportingFacility:
-                        required_fieldIDs = schemaIdColletion.reportingFacility_required_fieldIDs;
+                        required_fieldIDs = schemaIdCollection.reportingFacility_required_fieldIDs;
                         break;
                     case ModelType.otherFacility:
-                        required_fieldIDs = schemaIdColletion.otherFacility_required_fieldIDs;
+                        required_fieldIDs = schemaIdCollection.otherFacility_required_fieldIDs;
                         break;
                     case ModelType.labRecord:
-                        required_fieldIDs = schemaIdColletion.labRecord_required_fieldIDs;
+                        required_fieldIDs = schemaIdCollection.labRecord_required_fieldIDs;
                         break;
                     default:
                         return false;

@@ -197,7 +197,7 @@ namespace DorveDor
       labRec_grid_formFields_3.RowDefinitions.Clear();
       labRec_grid_formFields_3.ColumnDefinitions.Clear();
 
-      bool thisIsTheTopTest = true;
+      bool setAsFocusControl = true;
 
       bool aliquotOneHasFirstRun = false;
       bool aliquotOneHasSecondRun = false;
@@ -220,8 +220,8 @@ namespace DorveDor
       foreach (models.labRecordField field in fl) {
               if (field.displayColumn > 0 && field.displayOrder > 0)
               {
-                renderLabRecordField(field, ref thisIsTheTopTest, ref aliquotOneHasFirstRun, ref aliquotOneHasSecondRun, ref aliquotOneHasThirdRun, ref aliquotTwoHasFirstRun, ref aliquotTwoHasSecondRun, ref aliquotTwoHasThirdRun);
-                if (thisIsTheTopTest == true) { thisIsTheTopTest = false; }
+                renderLabRecordField(field, ref setAsFocusControl, ref aliquotOneHasFirstRun, ref aliquotOneHasSecondRun, ref aliquotOneHasThirdRun, ref aliquotTwoHasFirstRun, ref aliquotTwoHasSecondRun, ref aliquotTwoHasThirdRun);
+                if (setAsFocusControl == true) { setAsFocusControl = false; }
               }
       }
 

@@ -545,7 +545,7 @@ namespace DorveDor
 
                     if (fieldIdentifier.EndsWith("_countryiso2"))
                     {
-                        #region Coutry Geo Data
+                        #region Country Geo Data
 
                         if (this.modelType == ModelType.appUser)
                         {

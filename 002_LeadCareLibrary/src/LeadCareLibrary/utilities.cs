@@ -36,14 +36,14 @@ namespace DorveDor
         ///     Convert a base36 timestamp (for example one produced by timeStampToBase36) back to a 32-bit
         ///     timestamp based at UTC epoch of January 1, 1970 as used in Linux.
         /// </summary>
-        /// <param name="stringBase58"></param>
+        /// <param name="stringBase36"></param>
         /// <returns></returns>
-        public static int base36ToTimeStamp(string stringBase58)
+        public static int base36ToTimeStamp(string stringBase36)
         {
             const string initialChars = "abcdefghijklmnopqrstuvwxyz0123456789";
             var numBase = initialChars.Length;
             var result = 0;
-            foreach (var character in stringBase58)
+            foreach (var character in stringBase36)
             {
                 result = (result*numBase) + (initialChars.IndexOf(character) + 1);
             }
@@ -71,17 +71,17 @@ namespace DorveDor
 
             Int32 pad = groupMagnitude;
 
-            var base58Value = new StringBuilder().Append(' ', pad);
+            var base36Value = new StringBuilder().Append(' ', pad);
             var incoming = timeStamp;
             var remaining = pad;
             while (incoming > 0)
             {
                 var digit = --incoming % baseCount;
-                base58Value[--remaining] = allChars[digit];
+                base36Value[--remaining] = allChars[digit];
                 incoming /= baseCount;
             }
 
-            var finalValue = base58Value.ToString(remaining, pad - remaining);
+            var finalValue = base36Value.ToString(remaining, pad - remaining);
             return finalValue;
         }
 

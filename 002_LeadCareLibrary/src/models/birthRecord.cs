@@ -62,17 +62,17 @@ namespace models
                 birthData.Add(new formField { identifier = identifier, value = value });
                 return;
             }
-            bool issueFound = false;
+            bool existingRecord = false;
             foreach (formField f in birthData)
             {
                 if (f.identifier.ToLower() == identifier.ToLower())
                 {
-                    issueFound = true;
+                    existingRecord = true;
                     f.value = value;
                     break;
                 }
             }
-            if (!issueFound)
+            if (!existingRecord)
             {
                 birthData.Add(new formField { identifier = identifier, value = value });
             }

@@ -49,17 +49,17 @@ namespace models
                 raceEthnicityData.Add(new formField { identifier = identifier, value = value });
                 return;
             }
-            bool issueFound = false;
+            bool existingRecord = false;
             foreach (formField f in raceEthnicityData)
             {
                 if (f.identifier.ToLower() == identifier.ToLower())
                 {
-                    issueFound = true;
+                    existingRecord = true;
                     f.value = value;
                     break;
                 }
             }
-            if (!issueFound)
+            if (!existingRecord)
             {
                 raceEthnicityData.Add(new formField { identifier = identifier, value = value });
             }

@@ -223,9 +223,9 @@ namespace DorveDor
 
         private void btn_updateDataFiles_Click(object sender, RoutedEventArgs e)
         {
-            bool contentInToppestAppDirectory = false;
+            bool contentInDataFilesFolder = false;
             bool isErrors = false;
-            string rotFilePath = string.Empty;
+            string destFilePath = string.Empty;
 
             string dataBackupPath = this.defaultDataPath.Replace("dataFiles", "dataFiles_backup.zip");
 
@@ -250,13 +250,13 @@ namespace DorveDor
                             {
                                 if (!entry.FullName.EndsWith(@"\") && !entry.FullName.EndsWith(@"/"))
                                 {
-                                    rotFilePath = Path.GetFullPath(Path.Combine(this.defaultDataPath, entry.FullName));
-                                    if (!rotFilePath.StartsWith(dataRootFullPath, StringComparison.OrdinalIgnoreCase))
+                                    destFilePath = Path.GetFullPath(Path.Combine(this.defaultDataPath, entry.FullName));
+                                    if (!destFilePath.StartsWith(dataRootFullPath, StringComparison.OrdinalIgnoreCase))
                                     {
                                         throw new IOException("Compressed entry resolves outside of the data files folder.");
                                     }
-                                    Directory.CreateDirectory(Path.GetDirectoryName(rotFilePath));
-                                    entry.ExtractToFile(rotFilePath, true);
+                                    Directory.CreateDirectory(Path.GetDirectoryName(destFilePath));
+                                    entry.ExtractToFile(destFilePath, true);
                                 }
                             }
                             catch (Exception ex)
@@ -274,24 +274,24 @@ namespace DorveDor
 
                 if (Directory.Exists(this.defaultDataPath + @"\geodata") || Directory.Exists(this.defaultDataPath + @"\listdata") || Directory.Exists(this.defaultDataPath + @"\schemadata") || Directory.Exists(this.defaultDataPath + @"\settingsdata"))
                 {
-                    contentInToppestAppDirectory = true;
+                    contentInDataFilesFolder = true;
                 }
-                else if (Directory.GetFiles(this.defaultDataPath, "*.rtf").Length > 0) { contentInToppestAppDirectory = true; }
+                else if (Directory.GetFiles(this.defaultDataPath, "*.rtf").Length > 0) { contentInDataFilesFolder = true; }
             }
             catch (Exception ex)
             {
-                contentInToppestAppDirectory = false;
+                contentInDataFilesFolder = false;
                 logging.log_exception("settingsDialog.btn_updateDataFiles_Click() : Error overwriting data files during update.", ex);
             }
 
-            if (contentInToppestAppDirectory && !isErrors)
+            if (contentInDataFilesFolder && !isErrors)
             {
                 //happiness
                 successDialog notice = new successDialog("Update Success: Restart Required", "Program Data-Files were Updated.", "Please close and restart the application, for any changes to take effect.");
                 notice.Owner = this;
                 notice.ShowDialog();
             }
-            else if (!contentInToppestAppDirectory) //unhappiness
+            else if (!contentInDataFilesFolder) //unhappiness
             {
                 oopsDialog notice = new oopsDialog("There was an error updating data-files.", true, "");
                 notice.Owner = this;
@@ -445,7 +445,7 @@ namespace DorveDor
         private static bool CopyAndOverwriteDirectory(string sourceDir, string destDir)
         {
             bool retBool = true;
-            string rotFilePath = string.Empty;
+            string destFilePath = string.Empty;
             string recursiveDir = string.Empty;
 
             DirectoryInfo dir = new DirectoryInfo(sourceDir);
@@ -457,8 +457,8 @@ namespace DorveDor
                 {
                     try
                     {
-                        rotFilePath = Path.Combine(destDir, file.Name);
-                        file.CopyTo(rotFilePath, true);
+                        destFilePath = Path.Combine(destDir, file.Name);
+                        file.CopyTo(destFilePath, true);
                     }
                     catch (Exception ex)
                     {

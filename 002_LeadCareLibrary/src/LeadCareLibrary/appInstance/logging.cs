@@ -38,7 +38,7 @@ namespace DorveDor
 
             string logLinePart1 = string.Empty;
             string exceptionMessage = string.Empty;
-            string exceptionInnererMessage = string.Empty;
+            string exceptionInnerMessage = string.Empty;
             string exceptionType = string.Empty;
             string exceptionSource = string.Empty;
             string exceptionStackTrace = string.Empty;
@@ -47,10 +47,10 @@ namespace DorveDor
             {
                 exceptionMessage = exceptionObject.Message.ParseToString(true);
 
-                exceptionInnererMessage = string.Empty;
+                exceptionInnerMessage = string.Empty;
                 if (exceptionObject.InnerException != null)
                 {
-                    exceptionInnererMessage = exceptionObject.InnerException.Message;
+                    exceptionInnerMessage = exceptionObject.InnerException.Message;
                 }
 
                 exceptionType = exceptionObject.GetType().Name;
@@ -74,13 +74,13 @@ namespace DorveDor
                 logLinePart1 = currDateTimeLogString + " | " + systemMessage;
                 contentToPrepend.Add(logLinePart1);
 
-                if (!string.IsNullOrWhiteSpace(exceptionInnererMessage) ||
+                if (!string.IsNullOrWhiteSpace(exceptionInnerMessage) ||
                     !string.IsNullOrWhiteSpace(exceptionType) ||
                     !string.IsNullOrWhiteSpace(exceptionSource))
                 {
-                    if (!string.IsNullOrWhiteSpace(exceptionInnererMessage))
+                    if (!string.IsNullOrWhiteSpace(exceptionInnerMessage))
                     {
-                        logLinePart1 = exceptionMessage + " " + exceptionInnererMessage +
+                        logLinePart1 = exceptionMessage + " " + exceptionInnerMessage +
                             " exceptionType: " + exceptionType + " source: " + exceptionSource;
                     }
                     else

@@ -540,7 +540,7 @@ namespace DorveDor
 
                         case "patient_followupdate":
 
-                            colDTPckrField = (DatePicker)labRecordForm.getDatePicker_Control_byIdentifier(coldtFldName);
+                            colDTPckrField = labRecordForm.getDatePicker_Control_byIdentifier(coldtFldName);
                             if (colDTPckrField != null && colDTPckrField.SelectedDate != null)
                             {
                                 if (dtPckrField.SelectedDate != null && (dtPckrField.SelectedDate <= colDTPckrField.SelectedDate))
@@ -552,7 +552,7 @@ namespace DorveDor
 
                         case "testresult_collectiondate":
 
-                            dobDTPckrField = (DatePicker)labRecordForm.getDatePicker_Control_byIdentifier(dobFldName);
+                            dobDTPckrField = labRecordForm.getDatePicker_Control_byIdentifier(dobFldName);
                             if (dobDTPckrField != null && dobDTPckrField.SelectedDate != null)
                             {
                                 if (dtPckrField.SelectedDate != null && (dobDTPckrField.SelectedDate > dtPckrField.SelectedDate))
@@ -564,7 +564,7 @@ namespace DorveDor
 
                         case "testresult_analysisdate":
 
-                            colDTPckrField = (DatePicker)labRecordForm.getDatePicker_Control_byIdentifier(coldtFldName);
+                            colDTPckrField = labRecordForm.getDatePicker_Control_byIdentifier(coldtFldName);
                             if (colDTPckrField != null && colDTPckrField.SelectedDate != null)
                             {
                                 if (dtPckrField.SelectedDate != null && (colDTPckrField.SelectedDate > dtPckrField.SelectedDate))
@@ -575,7 +575,7 @@ namespace DorveDor
 
                             if (isValid)
                             {
-                                dobDTPckrField = (DatePicker)labRecordForm.getDatePicker_Control_byIdentifier(dobFldName);
+                                dobDTPckrField = labRecordForm.getDatePicker_Control_byIdentifier(dobFldName);
                                 if (dobDTPckrField != null && dobDTPckrField.SelectedDate != null)
                                 {
                                     if (dtPckrField.SelectedDate != null && (dtPckrField.SelectedDate < dobDTPckrField.SelectedDate))
@@ -588,7 +588,7 @@ namespace DorveDor
 
                         case "testresult_reportingdate":
 
-                            taDTPckrField = (DatePicker)labRecordForm.getDatePicker_Control_byIdentifier(taFldName);
+                            taDTPckrField = labRecordForm.getDatePicker_Control_byIdentifier(taFldName);
                             if (taDTPckrField != null && taDTPckrField.SelectedDate != null)
                             {
                                 if (dtPckrField.SelectedDate != null && (dtPckrField.SelectedDate < taDTPckrField.SelectedDate))
@@ -599,7 +599,7 @@ namespace DorveDor
 
                             if (isValid)
                             {
-                                colDTPckrField = (DatePicker)labRecordForm.getDatePicker_Control_byIdentifier(coldtFldName);
+                                colDTPckrField = labRecordForm.getDatePicker_Control_byIdentifier(coldtFldName);
                                 if (colDTPckrField != null && colDTPckrField.SelectedDate != null)
                                 {
                                     if (dtPckrField.SelectedDate != null && (dtPckrField.SelectedDate < colDTPckrField.SelectedDate))
@@ -611,7 +611,7 @@ namespace DorveDor
 
                             if (isValid)
                             {
-                                dobDTPckrField = (DatePicker)labRecordForm.getDatePicker_Control_byIdentifier(dobFldName);
+                                dobDTPckrField = labRecordForm.getDatePicker_Control_byIdentifier(dobFldName);
                                 if (dobDTPckrField != null && dobDTPckrField.SelectedDate != null)
                                 {
                                     if (dtPckrField.SelectedDate != null && (dtPckrField.SelectedDate < dobDTPckrField.SelectedDate))

@@ -13,29 +13,27 @@ namespace DorveDor
   {
     private void dg_appUsers_OnAutoGeneratingColumn(object sender, DataGridAutoGeneratingColumnEventArgs e)
     {
-      var columnName = string.Empty;
-      var headerTextBinding = string.Empty;
       try
       {
         var headerStyle = new Style();
 
-        double actWidth = (e.Column as DataGridTextColumn).ActualWidth;
+        double actWidth = e.Column.ActualWidth;
 
         switch (e.PropertyName)
         {
           case ("id"):
             {
-              (e.Column as DataGridTextColumn).Visibility = Visibility.Hidden;
+              e.Column.Visibility = Visibility.Hidden;
               break;
             }
           case "Full Name":
             {
               headerStyle.Setters.Add(new Setter(Control.HorizontalContentAlignmentProperty, HorizontalAlignment.Center));
 
-              (e.Column as DataGridTextColumn).HeaderStyle = headerStyle;
+              e.Column.HeaderStyle = headerStyle;
 
-              (e.Column as DataGridTextColumn).MinWidth = actWidth;
-              (e.Column as DataGridTextColumn).Width = new DataGridLength(2, DataGridLengthUnitType.Star);
+              e.Column.MinWidth = actWidth;
+              e.Column.Width = new DataGridLength(2, DataGridLengthUnitType.Star);
               break;
             }
 
@@ -44,7 +42,7 @@ namespace DorveDor
             {
               headerStyle.Setters.Add(new Setter(Control.HorizontalContentAlignmentProperty, HorizontalAlignment.Right));
 
-              (e.Column as DataGridTextColumn).HeaderStyle = headerStyle;
+              e.Column.HeaderStyle = headerStyle;
 
               e.Column.CellStyle = FindResource("rightAlignCell") as System.Windows.Style;
 
@@ -57,12 +55,12 @@ namespace DorveDor
             {
               headerStyle.Setters.Add(new Setter(Control.HorizontalContentAlignmentProperty, HorizontalAlignment.Right));
 
-              (e.Column as DataGridTextColumn).HeaderStyle = headerStyle;
+              e.Column.HeaderStyle = headerStyle;
 
               e.Column.CellStyle = FindResource("rightAlignCell") as Style;
 
-              (e.Column as DataGridTextColumn).MinWidth = actWidth;
-              (e.Column as DataGridTextColumn).Width = new DataGridLength(0.5, DataGridLengthUnitType.Star);
+              e.Column.MinWidth = actWidth;
+              e.Column.Width = new DataGridLength(0.5, DataGridLengthUnitType.Star);
               break;
             }
 
@@ -73,52 +71,50 @@ namespace DorveDor
     //
     private void dg_physFac_OnAutoGeneratingColumn(object sender, DataGridAutoGeneratingColumnEventArgs e)
     {
-      var columnName = string.Empty;
-      var headerTextBinding = string.Empty;
       try
       {
         if (e.PropertyType == typeof(bool))
         {
-          ((DataGridCheckBoxColumn)e.Column).Visibility = Visibility.Hidden;
+          e.Column.Visibility = Visibility.Hidden;
         }
         else
         {
           var headerStyle = new Style();
 
-          double actWidth = (e.Column as DataGridTextColumn).ActualWidth;
+          double actWidth = e.Column.ActualWidth;
 
           switch (e.PropertyName)
           {
             case ("id"):
             case ("physFacType"):
               {
-                (e.Column as DataGridTextColumn).Visibility = Visibility.Hidden;
+                e.Column.Visibility = Visibility.Hidden;
                 break;
               }
             case "PhysicianContact":
               {
                 headerStyle.Setters.Add(new Setter(Control.HorizontalContentAlignmentProperty, HorizontalAlignment.Center));
-                (e.Column as DataGridTextColumn).HeaderStyle = headerStyle;
-                (e.Column as DataGridTextColumn).Header = "Physician / Contact";
-                (e.Column as DataGridTextColumn).MinWidth = actWidth;
-                (e.Column as DataGridTextColumn).Width = new DataGridLength(2, DataGridLengthUnitType.Star);
+                e.Column.HeaderStyle = headerStyle;
+                e.Column.Header = "Physician / Contact";
+                e.Column.MinWidth = actWidth;
+                e.Column.Width = new DataGridLength(2, DataGridLengthUnitType.Star);
                 break;
               }
             case "Facility":
               {
                 headerStyle.Setters.Add(new Setter(Control.HorizontalContentAlignmentProperty, HorizontalAlignment.Center));
-                (e.Column as DataGridTextColumn).HeaderStyle = headerStyle;
-                (e.Column as DataGridTextColumn).MinWidth = actWidth;
-                (e.Column as DataGridTextColumn).Width = new DataGridLength(2, DataGridLengthUnitType.Star);
+                e.Column.HeaderStyle = headerStyle;
+                e.Column.MinWidth = actWidth;
+                e.Column.Width = new DataGridLength(2, DataGridLengthUnitType.Star);
                 break;
               }
 
             case "Phone Number":
               {
                 headerStyle.Setters.Add(new Setter(Control.HorizontalContentAlignmentProperty, HorizontalAlignment.Right));
-                (e.Column as DataGridTextColumn).HeaderStyle = headerStyle;
-                (e.Column as DataGridTextColumn).MinWidth = actWidth;
-                (e.Column as DataGridTextColumn).Width = new DataGridLength(1, DataGridLengthUnitType.Star);
+                e.Column.HeaderStyle = headerStyle;
+                e.Column.MinWidth = actWidth;
+                e.Column.Width = new DataGridLength(1, DataGridLengthUnitType.Star);
 
                 e.Column.CellStyle = FindResource("rightAlignCell") as System.Windows.Style;
                 (e.Column as DataGridTextColumn).Binding.StringFormat = "(000) 000-0000";
@@ -126,14 +122,14 @@ namespace DorveDor
               }
             case "State":
               {
-                (e.Column as DataGridTextColumn).MinWidth = actWidth;
-                (e.Column as DataGridTextColumn).Width = new DataGridLength(0.5, DataGridLengthUnitType.Star);
+                e.Column.MinWidth = actWidth;
+                e.Column.Width = new DataGridLength(0.5, DataGridLengthUnitType.Star);
                 break;
               }
             default:
               {
-                (e.Column as DataGridTextColumn).MinWidth = actWidth;
-                (e.Column as DataGridTextColumn).Width = new DataGridLength(1, DataGridLengthUnitType.Star);
+                e.Column.MinWidth = actWidth;
+                e.Column.Width = new DataGridLength(1, DataGridLengthUnitType.Star);
                 break;
               }
           }
@@ -149,12 +145,12 @@ namespace DorveDor
         //TABLE/ XML FILE IDENTIFIERS
         case ("id"):
           {
-            (e.Column as DataGridTextColumn).Visibility = Visibility.Hidden;
+            e.Column.Visibility = Visibility.Hidden;
             return;
           }
         case ("isComplete"):
           {
-            ((DataGridCheckBoxColumn)e.Column).Visibility = Visibility.Hidden;
+            e.Column.Visibility = Visibility.Hidden;
             return;
           }
       }
@@ -167,7 +163,7 @@ namespace DorveDor
           System.Windows.Media.Brush foreColor = (System.Windows.Media.Brush)this.FindResource("br_Med_BlueMetal");
           hStyle.Setters.Add(new Setter(Control.ForegroundProperty, foreColor));
           hStyle.Setters.Add(new Setter(Control.FontWeightProperty, FontWeights.DemiBold));
-          (e.Column as DataGridTextColumn).HeaderStyle = hStyle;
+          e.Column.HeaderStyle = hStyle;
         }
         if (field.fieldType == models.fieldDataType.numeric) {
           e.Column.CellStyle = FindResource("rightAlignCell") as System.Windows.Style;

@@ -13,8 +13,6 @@ namespace DorveDor
 		{
 		public static void populateAppUsers()
 			{
-			string m_fn = string.Empty;
-
 			try
 				{
 				DataTable usersDataTable = appDataTables.dataTables.appUsersDataTable;
@@ -133,8 +131,6 @@ namespace DorveDor
 
 		public static void populatePhysiciansFacilities ()
 			{
-			string m_fn = string.Empty;
-
 			try
 				{
 				DataTable physFacDataTable = appDataTables . dataTables . physFacDataTable;
@@ -300,8 +296,6 @@ namespace DorveDor
 
 		public static void populateLabRecords ()
 			{
-			string m_fn = string.Empty;
-
 			try
 				{
 				models . flatFileRecordData . flatFileRecordSet flatFileRecordSet = null;
@@ -434,8 +428,6 @@ namespace DorveDor
 			completeCount = 0;
 			incompleteCount = 0;
 
-			string m_fn = string.Empty;
-
 			if ( sessionInstance . sessionData . activeRecordSet != null )
 				{
 				try
@@ -539,8 +531,6 @@ namespace DorveDor
 
 			completeCount = 0;
 			incompleteCount = 0;
-
-			string m_fn = string.Empty;
 
 			if ( sessionInstance . sessionData . activeRecordSet != null )
 				{

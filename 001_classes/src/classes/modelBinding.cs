@@ -1694,7 +1694,6 @@ namespace DorveDor
                     string detectionResult = string.Empty;
 
                     bool valueIsBelowDetection = false;
-                    bool valueIsAboveDetection = false;
 
                     foreach (TextBox txb in this.textBox_Controls)
                     {

@@ -81,8 +81,7 @@ namespace DorveDor
                 incoming /= baseCount;
             }
 
-            var finalValue = base36Value.ToString(remaining, pad - remaining);
-            return finalValue;
+            return base36Value.ToString(remaining, pad - remaining);
         }
 
         #endregion big number utility methods

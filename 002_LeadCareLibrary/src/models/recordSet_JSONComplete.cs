@@ -61,8 +61,7 @@ namespace models
             this.records = new List<labRecord_JSONComplete>();
             foreach (labRecord labRecord in _recordSet.records)
             {
-                labRecord_JSONComplete _labRecord_JSONComplete = new labRecord_JSONComplete(labRecord);
-                this.records.Add(_labRecord_JSONComplete);
+                this.records.Add(new labRecord_JSONComplete(labRecord));
             }
             return;
         }

@@ -23,7 +23,6 @@ namespace DorveDor
 
             session = sessionInstance.sessionData;
 
-            string cmd_buildSuggestedFileName = string.Empty;
             string suggestedFileName = string.Empty;
 
             switch (session.recordSchema.outputFormat)

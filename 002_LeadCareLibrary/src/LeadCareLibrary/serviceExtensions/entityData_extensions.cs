@@ -77,8 +77,7 @@ namespace DorveDor
         string objectCategory = String.Empty;
         string objectColumn = String.Empty;
 
-        string[] splitArray = new string[0];
-        splitArray = identifier.ToLower().Split(new char[] { '_' }, StringSplitOptions.RemoveEmptyEntries);
+        string[] splitArray = identifier.ToLower().Split(new char[] { '_' }, StringSplitOptions.RemoveEmptyEntries);
         objectPrefix = splitArray[0] + "_";
 
         if (splitArray.Length > 2)
@@ -154,8 +153,7 @@ namespace DorveDor
         string objectCategory = String.Empty;
         string objectColumn = String.Empty;
 
-        string[] splitArray = new string[0];
-        splitArray = identifier.ToLower().Split(new char[] { '_' }, StringSplitOptions.RemoveEmptyEntries);
+        string[] splitArray = identifier.ToLower().Split(new char[] { '_' }, StringSplitOptions.RemoveEmptyEntries);
         objectPrefix = splitArray[0] + "_";
 
         if (splitArray.Length > 2)

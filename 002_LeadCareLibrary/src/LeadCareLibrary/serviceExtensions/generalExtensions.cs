@@ -209,8 +209,7 @@ namespace DorveDor
 
                 // Maintain the file extension, but sanitize it
                 char[] delimiters = new char[] { '.' };
-                string[] filenameParts = new string[] { };
-                filenameParts = retVal.Split(delimiters, StringSplitOptions.RemoveEmptyEntries);
+                string[] filenameParts = retVal.Split(delimiters, StringSplitOptions.RemoveEmptyEntries);
 
                 string fileName = string.Join(".", filenameParts, 0, Math.Max(1, filenameParts.Length - 1));
                 if (fileName.Length > maxNamePartLength)

@@ -1125,7 +1125,7 @@ namespace DorveDor
                         if (string.IsNullOrWhiteSpace(selectedValue))
                         {
                             // no value was selected from the drop-down, but maybe a valid entry was entered
-                            // thru the editable combo objaect
+                            // thru the editable combo object
 
                             if (cbx.IsEditable)
                             {
@@ -1786,7 +1786,7 @@ namespace DorveDor
                         if (string.IsNullOrWhiteSpace(selectedValue))
                         {
                             // no value was selected from the drop-down, but maybe a valid entry was entered
-                            // thru the editable combo objaect
+                            // thru the editable combo object
 
                             if (cbx.IsEditable)
                             {
@@ -2580,7 +2580,7 @@ namespace DorveDor
                         if (string.IsNullOrWhiteSpace(selectedValue))
                         {
                             // no value was selected from the drop-down, but maybe a valid entry was entered
-                            // thru the editable combo objaect
+                            // thru the editable combo object
 
                             if (cbx.IsEditable)
                             {
@@ -3079,7 +3079,7 @@ namespace DorveDor
                         if (string.IsNullOrWhiteSpace(selectedValue))
                         {
                             // no value was selected from the drop-down, but maybe a valid entry was entered
-                            // thru the editable combo objaect
+                            // thru the editable combo object
 
                             if (cbx.IsEditable)
                             {

@@ -11,7 +11,7 @@ namespace models
     public static class flatFileRecordData
     {
         /// <summary>
-        /// Significant user tyes for which subclass hosts a list of user data fields with standardized identifiers.
+        /// Significant user types for which subclass hosts a list of user data fields with standardized identifiers.
         /// </summary>
         public enum flatFileUserType { recordSet_exporter = 0, labRecord_recorder = 1 };
 

@@ -35,9 +35,9 @@ namespace DorveDor
                                 rtb_helpViewer.Selection.Load(fs, DataFormats.Rtf);
                             }
                         }
-                        catch (Exception exc3)
+                        catch (Exception ex)
                         {
-                            logging.log_exception("helpDialog : File read error. Exception thrown. File : \"" + helpFileName + "\".", exc3);
+                            logging.log_exception("helpDialog : File read error. Exception thrown. File : \"" + helpFileName + "\".", ex);
                         }
                     }
                     else

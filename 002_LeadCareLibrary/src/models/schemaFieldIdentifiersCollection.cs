@@ -195,7 +195,10 @@ namespace models
                     this.reporter_fieldIDs.Add(fieldID);
                     this.has_appUser_fieldIDs = true;
                     appUser_fieldID = fieldID.Replace("reporter_", "appuser_");
-                    this.appUser_fieldIDs.Add(appUser_fieldID);
+                    if (!this.appUser_fieldIDs.Contains(appUser_fieldID))
+                    {
+                        this.appUser_fieldIDs.Add(appUser_fieldID);
+                    }
                     if (!f.allowEmpty)
                     {
                         this.has_appUser_required_fieldIDs = true;
@@ -225,7 +228,10 @@ namespace models
                     this.recorder_fieldIDs.Add(fieldID);
                     this.has_appUser_fieldIDs = true;
                     appUser_fieldID = fieldID.Replace("recorder_", "appuser_");
-                    this.appUser_fieldIDs.Add(appUser_fieldID);
+                    if (!this.appUser_fieldIDs.Contains(appUser_fieldID))
+                    {
+                        this.appUser_fieldIDs.Add(appUser_fieldID);
+                    }
                     if (!f.allowEmpty)
                     {
                         this.has_appUser_required_fieldIDs = true;
@@ -680,27 +686,27 @@ namespace models
             }
             getAdditionalRequiredFieldIDs_byPhysFacType(physicianFacilityType.ReportingFacility);
 
-            if (this.has_carePhysician_required_fieldIDs)
+            if (this.has_carePhysician_required_fieldIDs && !this.labRecord_required_fieldIDs.Contains("carephysician_id"))
             {
                 this.labRecord_required_fieldIDs.Add("carephysician_id");
             }
-            if (this.has_otherPhysician_required_fieldIDs)
+            if (this.has_otherPhysician_required_fieldIDs && !this.labRecord_required_fieldIDs.Contains("otherphysician_id"))
             {
                 this.labRecord_required_fieldIDs.Add("otherphysician_id");
             }
-            if (this.has_collectionFacility_required_fieldIDs)
+            if (this.has_collectionFacility_required_fieldIDs && !this.labRecord_required_fieldIDs.Contains("collectionfacility_id"))
             {
                 this.labRecord_required_fieldIDs.Add("collectionfacility_id");
             }
-            if (this.has_analysisFacility_required_fieldIDs)
+            if (this.has_analysisFacility_required_fieldIDs && !this.labRecord_required_fieldIDs.Contains("analysisfacility_id"))
             {
                 this.labRecord_required_fieldIDs.Add("analysisfacility_id");
             }
-            if (this.has_reportingFacility_required_fieldIDs)
+            if (this.has_reportingFacility_required_fieldIDs && !this.labRecord_required_fieldIDs.Contains("reportingfacility_id"))
             {
                 this.labRecord_required_fieldIDs.Add("reportingfacility_id");
             }
-            if (this.has_otherFacility_required_fieldIDs)
+            if (this.has_otherFacility_required_fieldIDs && !this.labRecord_required_fieldIDs.Contains("otherfacility_id"))
             {
                 this.labRecord_required_fieldIDs.Add("otherfacility_id");
             }

@@ -334,6 +334,10 @@ namespace DorveDor
             {
                 this.countryISO2 = "US";
             }
+            else
+            {
+                this.countryISO2 = countryISO2;
+            }
 
             if (this._countries == null ||
                 this._countries.countries.Count == 0)
@@ -357,6 +361,7 @@ namespace DorveDor
                         {
                             // no valid region found for abbreviation
                             this.regionAbbrev = string.Empty;
+                            this._region = null;
                             return;
                         }
                         else

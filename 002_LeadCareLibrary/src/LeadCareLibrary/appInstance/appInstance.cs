@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.IO;
+using System.Runtime.CompilerServices;
 
 namespace DorveDor
 {
@@ -399,16 +400,17 @@ namespace DorveDor
             return utilities.timeStampToBase36(appInstance.appData.getPrecisionCounter());
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         private int getTimeStampCounter()
         {
             var dtReference = new DateTime(2015, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-            var dtNow = DateTime.Now;
+            var dtNow = DateTime.UtcNow;
 
             var timeStampCounter = (int)(dtNow - dtReference).TotalSeconds;
 
             while (timeStampCounter == lastTimeStampCounter)
             {
-                dtNow = DateTime.Now;
+                dtNow = DateTime.UtcNow;
                 timeStampCounter = (int)(dtNow - dtReference).TotalSeconds;
             }
 
@@ -417,6 +419,7 @@ namespace DorveDor
             return timeStampCounter;
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         private int getPrecisionCounter()
         {
             var dtNow = DateTime.Now;

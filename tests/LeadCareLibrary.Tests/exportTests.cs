@@ -207,7 +207,7 @@ namespace LeadCareLibrary.Tests
         }
 
         [Fact]
-        public void aLabRecordsFlatFile_namesOnlyItsOwnRecorder_andThePatientsCompletedAge()
+        public void aLabRecordsFlatFile_namesOnlyItsOwnRecorder_thePatientsCompletedAge_andUtcDatesInLocalTime()
         {
             labRecord record = new labRecord("removed-user");
             record.setValue_byIdentifier("patient_dateOfBirth", DateTime.Today.AddYears(-5).AddDays(1));
@@ -216,12 +216,18 @@ namespace LeadCareLibrary.Tests
             Assert.DoesNotContain(fields, x => x.identifier.StartsWith("recorder_"));
             Assert.Equal("4", fields.getValue_byIdentifier("patient_ageInYears"));
             Assert.Equal("59", fields.getValue_byIdentifier("patient_ageInMonths"));
+
+            record.testResult.collectionDate = new DateTime(2026, 7, 1, 16, 30, 0, DateTimeKind.Utc);
+            fields = new flatFileRecordData.flatFileLabRecord(record).fields;
+            Assert.Equal("2026-07-01T12:30:00", fields.getValue_byIdentifier("testResult_collectionDate"));
         }
 
         [Fact]
-        public void anExportFileName_keepsItsRealExtension()
+        public void anExportFileName_keepsItsRealExtension_andIsCutToItsLength()
         {
             Assert.Equal("lead.results_Nov.xlsx", "lead.results Nov.xlsx".ToValidFileSystemName(60));
+            Assert.Equal(new string('a', 60), new string('a', 70).ToValidFileSystemName(60));
+            Assert.Equal("results.", "results.".ToValidFileSystemName(60));
         }
 
         [Fact]

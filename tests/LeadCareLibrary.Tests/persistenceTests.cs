@@ -164,6 +164,42 @@ namespace LeadCareLibrary.Tests
         #region rules
 
         [Fact]
+        public void geoData_followsTheCountryAsked_andForgetsTheRegionForAnUnknownOne()
+        {
+            fixture.useRegion("DE");
+            session.setSessionGeoData("US", "ZZ");
+            Assert.Equal(string.Empty, session.regionAbbrev);
+            Assert.NotEqual("DE", session.activeRegion.abbrev);
+
+            session.setSessionGeoData("CA", string.Empty);
+            Assert.Equal("CA", session.countryISO2);
+            Assert.Equal("CA", session.activeCountry.ISO2);
+            fixture.useRegion("DE");
+        }
+
+        [Fact]
+        public void schemaIdentifiers_listEachRequiredGroupAndUserFieldOnce()
+        {
+            schemaFieldIdentifiersCollection ids = new schemaFieldIdentifiersCollection();
+            ids.populate(new List<labRecordField>
+            {
+                new labRecordField { fieldIdentifier = "carePhysician_fullName", allowEmpty = false },
+                new labRecordField { fieldIdentifier = "reporter_fullName", allowEmpty = true },
+                new labRecordField { fieldIdentifier = "recorder_fullName", allowEmpty = true },
+            });
+            Assert.Single(ids.labRecord_required_fieldIDs, "carephysician_id");
+            Assert.Single(ids.appUser_fieldIDs, "appuser_fullname");
+        }
+
+        [Fact]
+        public void settings_unescapeEachStoredEntityOnce()
+        {
+            settingsData settings = new settingsData("US", "DE");
+            settings.addOrUpdateSetting("LabName", "A&amp;apos;B &amp; C&lt;");
+            Assert.Equal("A&apos;B & C<", settings.getSetting("LabName"));
+        }
+
+        [Fact]
         public void missingOrUnreadableFiles_giveEmptyObjects()
         {
             File.WriteAllText(fixture.recordsFile("broken.dat"), "{ not json");
@@ -209,7 +245,7 @@ namespace LeadCareLibrary.Tests
         }
 
         [Fact]
-        public void localTimesRoundTripThroughTimeStamps_andMillisecondIdsDoNotWaitForTheNextSecond()
+        public void localTimesRoundTripThroughTimeStamps_andIdsStayUnique()
         {
             DateTime local = new DateTime(2026, 7, 1, 12, 30, 15, DateTimeKind.Local);
             Assert.Equal(local, utilities.timeStampToDateTime(utilities.dateTimeToTimeStamp(local)));
@@ -220,6 +256,22 @@ namespace LeadCareLibrary.Tests
                 ids.Add(appInstance.getLongId_uniqueToMillisecond());
             Assert.True(ids.Count > 2);
             Assert.Equal(ids.Count, ids.Distinct().Count());
+
+            // a short id counts UTC seconds, so that a local clock turned back repeats none
+            Assert.InRange(utilities.base36ToTimeStamp(appInstance.getShortId_uniqueToSecond()) - utilities.dateTimeToTimeStamp(DateTime.Now, 2015), 0, 2);
+            System.Collections.Concurrent.ConcurrentBag<string> concurrent = new System.Collections.Concurrent.ConcurrentBag<string>();
+            System.Threading.ThreadStart takeIds = () =>
+            {
+                for (int i = 0; i < 200; i++)
+                    concurrent.Add(appInstance.getLongId_uniqueToMillisecond());
+                concurrent.Add(appInstance.getShortId_uniqueToSecond());
+            };
+            System.Threading.Thread[] threads = { new System.Threading.Thread(takeIds), new System.Threading.Thread(takeIds) };
+            foreach (System.Threading.Thread thread in threads)
+                thread.Start();
+            foreach (System.Threading.Thread thread in threads)
+                thread.Join();
+            Assert.Equal(concurrent.Count, concurrent.Distinct().Count());
         }
 
         #endregion rules

@@ -224,6 +224,10 @@ namespace DorveDor
                         retVal = fileName + "." + filenameParts[filenameParts.Length - 1];
                     }
                 }
+                else if (filenameParts[0].Length > maxNamePartLength)
+                {
+                    retVal = fileName;
+                }
 
                 return retVal;
             }
@@ -262,8 +266,8 @@ namespace DorveDor
             retVal = retVal.Replace("&lt;", "<");   // LESS THAN
             retVal = retVal.Replace("&gt;", ">");   // GREATER THAN
             retVal = retVal.Replace("&quot;", "\""); // DOUBLE QUOTATION MARK
-            retVal = retVal.Replace("&amp;", "&");  // AMPERSAND
             retVal = retVal.Replace("&apos;", "'");  // APOSTROPHE
+            retVal = retVal.Replace("&amp;", "&");  // AMPERSAND
 
             return retVal;
         }
@@ -319,6 +323,8 @@ namespace DorveDor
                 return null;
             }
             DateTime dateTime = (DateTime)nullableDateTime;
+            if (dateTime.Kind == DateTimeKind.Utc)
+                dateTime = dateTime.ToLocalTime();
             DateTimeOffset dateTimeWithTZ = new DateTimeOffset(dateTime, TimeZoneInfo.Local.GetUtcOffset(dateTime));
             return dateTimeWithTZ.ToString("s");
         }
@@ -330,6 +336,8 @@ namespace DorveDor
         /// <returns></returns>
         public static string ToJSONString(this DateTime dateTime)
         {
+            if (dateTime.Kind == DateTimeKind.Utc)
+                dateTime = dateTime.ToLocalTime();
             DateTimeOffset dateTimeWithTZ = new DateTimeOffset(dateTime, TimeZoneInfo.Local.GetUtcOffset(dateTime));
             return dateTimeWithTZ.ToString("s");
         }

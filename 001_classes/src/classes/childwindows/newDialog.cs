@@ -82,7 +82,7 @@ namespace DorveDor
                 tb_name.CaretIndex = caretIndex - 1;
             }
 
-            if (inString.Length < 10)
+            if (outString.Length < 10)
             {
                 btn_newRecordSet.IsEnabled = false;
                 return;

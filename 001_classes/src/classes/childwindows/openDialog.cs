@@ -39,7 +39,7 @@ namespace DorveDor
             btn_fetchRecordSetDetails.IsEnabled = false;
             btn_openRecordSet.IsEnabled = false;
 
-            newRecordSetFileName = lstbx_fileList.SelectedValue.ToString();
+            newRecordSetFileName = lstbx_fileList.SelectedValue?.ToString();
             if (!string.IsNullOrWhiteSpace(newRecordSetFileName))
             {
                 txbl_fileName.Text = string.Empty;

@@ -130,7 +130,7 @@ namespace DorveDor
 
                 //if we somehow can't save it, we must implement oopsDialog to at least notify the user what happened, and possibly give some indication why
                 Boolean success = false;
-                String oops = "There was an error saving the current user/reporter record.";
+                String oops = "There was an error saving the current physician/facility record.";
 
                 switch (modelType)
                 {

@@ -185,7 +185,7 @@ namespace DorveDor
                         else { this.btn_selectDefaultExportLocation.IsEnabled = true; }
                     }
                 }
-                else { this.btn_selectExportLocation.IsEnabled = false; }
+                else { this.btn_saveNewExportLocation.IsEnabled = false; }
             }
         }
 

@@ -1947,7 +1947,7 @@ namespace DorveDor
                         }
                     }
 
-                    if (dataEntryMode == FormEntryMode.New)
+                    if (dataEntryMode == FormEntryMode.New && !sessionInstance.sessionData.activeRecordSet.records.Contains(_initialized_model))
                     {
                         sessionInstance.sessionData.activeRecordSet.records.Add(_initialized_model);
                     }
@@ -2008,6 +2008,7 @@ namespace DorveDor
                     }
                     else
                     {
+                        success = false;
                         oopsDialog dlg = new oopsDialog("There was an error deleting the current Lab Record.");
                         dlg.Owner = mw;
                         dlg.ShowDialog();
@@ -2032,7 +2033,7 @@ namespace DorveDor
 
             public physicianFacility_boundForm()
             {
-                this.modelType = ModelType.appUser;
+                this.modelType = ModelType.reportingFacility;
 
                 this.dataEntryMode = FormEntryMode.New;
                 this.isChanged = false;
@@ -2741,7 +2742,7 @@ namespace DorveDor
                         }
                     }
 
-                    if (this.dataEntryMode == FormEntryMode.New)
+                    if (this.dataEntryMode == FormEntryMode.New && !sessionInstance.sessionData.facilityData.physiciansFacilities.Contains(_initialized_model))
                     {
                         sessionInstance.sessionData.facilityData.physiciansFacilities.Add(_initialized_model);
                     }
@@ -2781,7 +2782,7 @@ namespace DorveDor
                     }
                     else
                     {
-                        oopsDialog dlg = new oopsDialog("There was an error saving the current Lab Record.");
+                        oopsDialog dlg = new oopsDialog("There was an error saving this physician / facility.");
                         dlg.Owner = mw;
                         dlg.ShowDialog();
                     }
@@ -2818,6 +2819,7 @@ namespace DorveDor
                     }
                     else
                     {
+                        success = false;
                         oopsDialog dlg = new oopsDialog("There was an error deleting this physician / facility.");
                         dlg.Owner = mw;
                         dlg.ShowDialog();
@@ -3240,7 +3242,7 @@ namespace DorveDor
                         }
                     }
 
-                    if (dataEntryMode == FormEntryMode.New)
+                    if (dataEntryMode == FormEntryMode.New && !sessionInstance.sessionData.usersData.appUsers.Contains(_initialized_model))
                     {
                         sessionInstance.sessionData.usersData.appUsers.Add(_initialized_model);
                     }
@@ -3315,6 +3317,7 @@ namespace DorveDor
                     }
                     else
                     {
+                        success = false;
                         oopsDialog dlg = new oopsDialog("There was an error deleting this user.");
                         dlg.Owner = mw;
                         dlg.ShowDialog();

@@ -61,6 +61,7 @@ namespace DorveDor
                         if (_textControl.Name.ToLower() == fieldsPrefix + "firstname" && focusFieldLocated == false)
                         {
                             boundForm.focusControl = _textControl;
+                            focusFieldLocated = true;
                         }
                     }
                 }

@@ -186,7 +186,7 @@ namespace DorveDor
                                     {
                                         decZeroString += "0";
                                     }
-                                    fldTextBox.Text = numberValue.ToString("#." + decZeroString);
+                                    fldTextBox.Text = numberValue.ToString("0." + decZeroString);
                                 }
                                 
 
@@ -212,7 +212,7 @@ namespace DorveDor
                                     {
                                         decZeroString += "0";
                                     }
-                                    fldComboBox.Text = numberValue.ToString("#." + decZeroString);
+                                    fldComboBox.Text = numberValue.ToString("0." + decZeroString);
                                 }
                             }
                         }
@@ -232,7 +232,7 @@ namespace DorveDor
                                         return false;
                                     }
 
-                                    fldTextBox.Text = Math.Round(numberValue, confgField.maximumDecimalPlaces.Value).ToString();
+                                    fldTextBox.Text = Math.Round(numberValue, confgField.maximumDecimalPlaces.Value).ToString("0." + new string('0', confgField.minimumDecimalPlaces ?? 0) + new string('#', confgField.maximumDecimalPlaces.Value));
                                 }
                             }
                             else if (cntrl is System.Windows.Controls.ComboBox)
@@ -248,7 +248,7 @@ namespace DorveDor
                                         return false;
                                     }
 
-                                    fldComboBox.Text = Math.Round(numberValue, confgField.maximumDecimalPlaces.Value).ToString();
+                                    fldComboBox.Text = Math.Round(numberValue, confgField.maximumDecimalPlaces.Value).ToString("0." + new string('0', confgField.minimumDecimalPlaces ?? 0) + new string('#', confgField.maximumDecimalPlaces.Value));
                                 }
                             }
                         }

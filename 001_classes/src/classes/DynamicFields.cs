@@ -321,6 +321,7 @@ namespace DorveDor
             #region Grid layout
 
             RowDefinition gridRow = new RowDefinition(); gridRow.Height = GridLength.Auto; layoutGrid.RowDefinitions.Add(gridRow);
+            gridRow = new RowDefinition(); gridRow.Height = new GridLength(0); layoutGrid.RowDefinitions.Add(gridRow);
 
             TextBlock labelField = new TextBlock();
             labelField.FontSize = 12; labelField.VerticalAlignment = VerticalAlignment.Top;
